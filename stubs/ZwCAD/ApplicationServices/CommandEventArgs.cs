@@ -1,0 +1,11 @@
+// Stand-in for the ZwCAD .NET API (ZwSoft.ZwCAD.ApplicationServices): CommandEventArgs.
+// Members that no job reaches throw NotImplementedException.
+
+namespace ZwSoft.ZwCAD.ApplicationServices
+{
+    public partial class CommandEventArgs : System.EventArgs
+    {
+        protected internal CommandEventArgs() { }
+        public string GlobalCommandName => throw new NotImplementedException();
+    }
+}

@@ -1,0 +1,11 @@
+// Stand-in for the ZwCAD .NET API (ZwSoft.ZwCAD.ApplicationServices): DocumentCollectionEventArgs.
+// Members that no job reaches throw NotImplementedException.
+
+namespace ZwSoft.ZwCAD.ApplicationServices
+{
+    public partial class DocumentCollectionEventArgs : System.EventArgs
+    {
+        protected internal DocumentCollectionEventArgs() { }
+        public Document Document => throw new NotImplementedException();
+    }
+}

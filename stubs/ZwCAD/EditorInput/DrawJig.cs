@@ -1,0 +1,12 @@
+// Stand-in for the ZwCAD .NET API (ZwSoft.ZwCAD.EditorInput): DrawJig.
+// Members that no job reaches throw NotImplementedException.
+
+namespace ZwSoft.ZwCAD.EditorInput
+{
+    public abstract partial class DrawJig : Jig
+    {
+        protected internal DrawJig() { }
+        protected abstract bool WorldDraw(WorldDraw draw);
+        protected abstract SamplerStatus Sampler(JigPrompts prompts);
+    }
+}

@@ -1,0 +1,12 @@
+// Stand-in for the ZwCAD .NET API (ZwSoft.ZwCAD.EditorInput): PromptKeywordOptions.
+// Members that no job reaches throw NotImplementedException.
+
+namespace ZwSoft.ZwCAD.EditorInput
+{
+    public partial class PromptKeywordOptions : PromptOptions
+    {
+        protected internal PromptKeywordOptions() { }
+        public PromptKeywordOptions(string message) { throw new NotImplementedException(); }
+        public bool AllowNone { get; set; }
+    }
+}

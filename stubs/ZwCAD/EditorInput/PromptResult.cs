@@ -1,0 +1,12 @@
+// Stand-in for the ZwCAD .NET API (ZwSoft.ZwCAD.EditorInput): PromptResult.
+// Members that no job reaches throw NotImplementedException.
+
+namespace ZwSoft.ZwCAD.EditorInput
+{
+    public partial class PromptResult
+    {
+        protected internal PromptResult() { }
+        public PromptStatus Status => throw new NotImplementedException();
+        public string StringResult => throw new NotImplementedException();
+    }
+}

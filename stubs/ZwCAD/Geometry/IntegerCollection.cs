@@ -1,0 +1,10 @@
+// Stand-in for the ZwCAD .NET API (ZwSoft.ZwCAD.Geometry): IntegerCollection.
+// Members that no job reaches throw NotImplementedException.
+
+namespace ZwSoft.ZwCAD.Geometry
+{
+    public partial class IntegerCollection
+    {
+        public IntegerCollection() { }
+    }
+}

@@ -1,0 +1,24 @@
+// Stand-in for the ZwCAD .NET API: the namespaces every file of the stand-in sees.
+global using System;
+global using System.Collections;
+global using System.Collections.Generic;
+global using System.Linq;
+global using System.Threading.Tasks;
+global using ZwSoft.ZwCAD.ApplicationServices;
+global using ZwSoft.ZwCAD.Colors;
+global using ZwSoft.ZwCAD.DatabaseServices;
+global using ZwSoft.ZwCAD.DatabaseServices.Filters;
+global using ZwSoft.ZwCAD.EditorInput;
+global using ZwSoft.ZwCAD.Geometry;
+global using ZwSoft.ZwCAD.GraphicsInterface;
+global using ZwSoft.ZwCAD.Runtime;
+global using ZwSoft.ZwCAD.Windows;
+global using ZwSoft.ZwCAD.Windows.Data;
+global using Exception = System.Exception;
+global using Application = ZwSoft.ZwCAD.ApplicationServices.Application;
+global using Color = ZwSoft.ZwCAD.Colors.Color;
+global using ImageSource = System.Windows.Media.ImageSource;
+global using Bitmap = System.Drawing.Bitmap;
+global using Icon = System.Drawing.Icon;
+global using FileShare = System.IO.FileShare;
+global using StringCollection = System.Collections.Specialized.StringCollection;

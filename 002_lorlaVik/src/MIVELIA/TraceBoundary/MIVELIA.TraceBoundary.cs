@@ -38,7 +38,12 @@ namespace MIVELIA.TraceBoundary
         //
         // Summary:
         //     Giữ như thường.
-        Normal = 1
+        Normal = 1,
+        // Engine and option names: Easy skips the island search, as Ignore says; the Islands
+        // option maps on to AsBoundaries (find islands) and off to AsHoles (none).
+        Easy = Ignore,
+        AsBoundaries = Normal,
+        AsHoles = Easy
     }
 
     //

@@ -5,7 +5,8 @@ namespace ZwSoft.ZwCAD.DatabaseServices
 {
     public partial struct Extents2d
     {
-        public Point2d MaxPoint => throw new NotImplementedException();
-        public Point2d MinPoint => throw new NotImplementedException();
+        internal Extents2d(Point2d min, Point2d max) : this() { MinPoint = min; MaxPoint = max; }
+        public Point2d MaxPoint { get; }
+        public Point2d MinPoint { get; }
     }
 }

@@ -3,7 +3,7 @@
 
 namespace ZwSoft.ZwCAD.Geometry
 {
-    public abstract partial class Entity2d
+    public abstract partial class Entity2d : DisposableWrapper
     {
     }
 }

@@ -6,5 +6,7 @@ namespace ZwSoft.ZwCAD.Geometry
     public partial class IntegerCollection
     {
         public IntegerCollection() { }
+        /// <summary>The live list of values.</summary>
+        internal List<int> Items { get; } = new List<int>();
     }
 }

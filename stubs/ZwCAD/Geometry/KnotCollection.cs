@@ -5,9 +5,13 @@ namespace ZwSoft.ZwCAD.Geometry
 {
     public partial class KnotCollection : IEnumerable
     {
+        private readonly List<double> items = new List<double>();
         protected internal KnotCollection() { }
-        public IEnumerator GetEnumerator() { throw new NotImplementedException(); }
-        public double Tolerance => throw new NotImplementedException();
-        public int Count => throw new NotImplementedException();
+        internal KnotCollection(IEnumerable<double> knots, double tolerance) { items.AddRange(knots); Tolerance = tolerance; }
+        /// <summary>Yields the knots as doubles.</summary>
+        public IEnumerator GetEnumerator() => items.ToList().GetEnumerator();
+        public double Tolerance { get; }
+        public int Count => items.Count;
+        internal double this[int index] => items[index];
     }
 }

@@ -3,9 +3,14 @@
 
 namespace ZwSoft.ZwCAD.Geometry
 {
+    /// <summary>The unbounded line through two points.</summary>
     public partial class Line3d : LinearEntity3d
     {
         protected internal Line3d() { }
-        public Line3d(Point3d point1, Point3d point2) { throw new NotImplementedException(); }
+        public Line3d(Point3d point1, Point3d point2)
+        {
+            if (point1.IsEqualTo(point2)) throw new Runtime.Exception(ErrorStatus.InvalidInput);
+            PointOnLine = point1; Vector = point1.GetVectorTo(point2);
+        }
     }
 }

@@ -6,10 +6,12 @@ namespace ZwSoft.ZwCAD.Geometry
     public partial class NurbCurve2dData
     {
         protected internal NurbCurve2dData() { }
-        public bool Rational => throw new NotImplementedException();
-        public DoubleCollection Weights => throw new NotImplementedException();
-        public int Degree => throw new NotImplementedException();
-        public KnotCollection Knots => throw new NotImplementedException();
-        public Point2dCollection ControlPoints => throw new NotImplementedException();
+        internal NurbCurve2dData(int degree, bool rational, Point2dCollection controlPoints, KnotCollection knots, DoubleCollection weights)
+        { Degree = degree; Rational = rational; ControlPoints = controlPoints; Knots = knots; Weights = weights; }
+        public bool Rational { get; }
+        public DoubleCollection Weights { get; }
+        public int Degree { get; }
+        public KnotCollection Knots { get; }
+        public Point2dCollection ControlPoints { get; }
     }
 }

@@ -6,10 +6,12 @@ namespace ZwSoft.ZwCAD.Geometry
     public partial class NurbCurve2dFitData
     {
         protected internal NurbCurve2dFitData() { }
-        public int Degree => throw new NotImplementedException();
-        public Point2dCollection FitPoints => throw new NotImplementedException();
-        public Tolerance FitTolerance => throw new NotImplementedException();
-        public Vector2d EndTangent => throw new NotImplementedException();
-        public Vector2d StartTangent => throw new NotImplementedException();
+        internal NurbCurve2dFitData(int degree, Point2dCollection fitPoints, Tolerance fitTolerance, Vector2d startTangent, Vector2d endTangent)
+        { Degree = degree; FitPoints = fitPoints; FitTolerance = fitTolerance; StartTangent = startTangent; EndTangent = endTangent; }
+        public int Degree { get; }
+        public Point2dCollection FitPoints { get; }
+        public Tolerance FitTolerance { get; }
+        public Vector2d EndTangent { get; }
+        public Vector2d StartTangent { get; }
     }
 }

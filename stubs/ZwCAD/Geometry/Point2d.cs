@@ -6,11 +6,20 @@ namespace ZwSoft.ZwCAD.Geometry
     public partial struct Point2d
     {
         public Point2d() { }
-        public Point2d(double x, double y) : this() { throw new NotImplementedException(); }
-        public double GetDistanceTo(Point2d point) { throw new NotImplementedException(); }
-        public static Point2d operator +(Point2d p, Vector2d v) { throw new NotImplementedException(); }
-        public static Vector2d operator -(Point2d p, Point2d q) { throw new NotImplementedException(); }
-        public double X => throw new NotImplementedException();
-        public double Y => throw new NotImplementedException();
+        public Point2d(double x, double y) : this() { X = x; Y = y; }
+        public double GetDistanceTo(Point2d point) => (point - this).Length;
+        public static Point2d operator +(Point2d p, Vector2d v) => new Point2d(p.X + v.X, p.Y + v.Y);
+        public static Vector2d operator -(Point2d p, Point2d q) => new Vector2d(p.X - q.X, p.Y - q.Y);
+        public double X { get; }
+        public double Y { get; }
+        public override string ToString() => FormattableString.Invariant($"({X},{Y})");
+
+        internal static Point2d Origin => new Point2d(0, 0);
+        internal Vector2d GetVectorTo(Point2d point) => point - this;
+        internal Point2d Add(Vector2d v) => this + v;
+        internal Point2d Subtract(Vector2d v) => new Point2d(X - v.X, Y - v.Y);
+        internal bool IsEqualTo(Point2d point, Tolerance tolerance) => GetDistanceTo(point) <= tolerance.EqualPoint;
+        internal bool IsEqualTo(Point2d point) => IsEqualTo(point, Tolerance.Global);
+        internal Point3d Convert3d(double z = 0) => new Point3d(X, Y, z);
     }
 }

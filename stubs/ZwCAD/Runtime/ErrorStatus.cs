@@ -3,5 +3,11 @@
 
 namespace ZwSoft.ZwCAD.Runtime
 {
-    public enum ErrorStatus { NoActiveTransactions, NullObjectId, OK }
+    public enum ErrorStatus
+    {
+        OK = 0, NoActiveTransactions, NullObjectId, InvalidInput, InvalidExtents, NullExtents, DegenerateGeometry,
+        AlreadyInDb, NotInDatabase, WasErased, WasOpenForRead, NotOpenForWrite, KeyNotFound, DuplicateKey, DuplicateRecordName,
+        InvalidKey, InvalidIndex, WrongObjectType, NotApplicable, InvalidDxfCode, NotImplementedYet, OutOfRange,
+        NoDatabase, UnknownHandle, RegappIdNotFound, CannotScaleNonUniformly
+    }
 }

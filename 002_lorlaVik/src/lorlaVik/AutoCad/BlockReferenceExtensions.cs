@@ -8,9 +8,7 @@ using ZwSoft.ZwCAD.Colors;
 using ZwSoft.ZwCAD.Geometry;
 using ZwSoft.ZwCAD.DatabaseServices;
 using ZwSoft.ZwCAD.ApplicationServices;
-using Csv = MIVELIA.Csv;
 using System.Windows;
-using lorlaVik.Extensions;
 using lorlaVik.IO;
 using AcadApp = ZwSoft.ZwCAD.ApplicationServices.Core.Application;
 
@@ -28,7 +26,7 @@ namespace lorlaVik.AutoCad
         public static Extents3d RealBounds(this BlockReference br)
         {
             Extents3d bound_real = new Extents3d();
-            foreach (var x in br.Explode().Where(x => x.Bounds.HasValue && x.GetType() != typeof(MText)))
+            foreach (var x in br.Explode().Where<Entity>(x => x.Bounds.HasValue && x.GetType() != typeof(MText)))
             {
                 bound_real.AddExtents(((Extents3d)x.Bounds));
             }
@@ -42,7 +40,7 @@ namespace lorlaVik.AutoCad
         public static Extents3d RealBounds(this BlockReference br, params Type[] tps)
         {
             Extents3d bound_real = new Extents3d();
-            foreach (var x in br.Explode().Where(x => x.Bounds.HasValue && !tps.Contains(x.GetType())))
+            foreach (var x in br.Explode().Where<Entity>(x => x.Bounds.HasValue && !tps.Contains(x.GetType())))
             {
                 bound_real.AddExtents(((Extents3d)x.Bounds));
             }
@@ -358,7 +356,7 @@ namespace lorlaVik.AutoCad
                     }
                 }
 
-                foreach (var item in br.Explode())
+                foreach (Entity item in br.Explode())
                 {
                     // Attribute definitions are skipped because their text has been handled above.
                     // Invisible pieces are dropped.

@@ -13,7 +13,6 @@ using ZwSoft.ZwCAD.EditorInput;
 using ZwSoft.ZwCAD.Geometry;
 using ZwSoft.ZwCAD.Runtime;
 using ZwSoft.ZwCAD.ApplicationServices;
-using ZwSoft.ZwCAD.PlottingServices;
 using ZwSoft.ZwCAD.Colors;
 
 namespace lorlaVik.AutoCad
@@ -398,7 +397,7 @@ namespace lorlaVik.AutoCad
             }
             return c;
         }
-        public static bool InsideP(Point3d testPoint, Point3dCollection polygon)
+        public static bool InsideP(this Point3d testPoint, Point3dCollection polygon)
         {
             bool c = false;
 
@@ -499,7 +498,7 @@ namespace lorlaVik.AutoCad
         /// </summary>
         /// <param name="ext"></param>
         /// <returns></returns>
-        public static Point3d MidPoint(Extents3d ext)
+        public static Point3d MidPoint(this Extents3d ext)
         {
             return new Point3d(.5 * (ext.MaxPoint.X + ext.MinPoint.X), .5 * (ext.MaxPoint.Y + ext.MinPoint.Y), 0);
         }
@@ -573,7 +572,7 @@ namespace lorlaVik.AutoCad
         /// <param name="pt1"></param>
         /// <param name="pt2"></param>
         /// <returns></returns>
-        public static double Angle2d(Point3d pt1, Point3d pt2)
+        public static double Angle2d(this Point3d pt1, Point3d pt2)
         {
             var v = new Vector2d(pt2.X - pt1.X, pt2.Y - pt1.Y);
             // Vector2d.Angle gives radians in 0..2π, measured counterclockwise from +X.
@@ -596,7 +595,7 @@ namespace lorlaVik.AutoCad
             return new Point3d(pt.X, pt.Y, 0);
         }
 
-        public static Point2dCollection To2dCollection(Point3dCollection pts)
+        public static Point2dCollection To2dCollection(this Point3dCollection pts)
         {
             var pl = new Point2dCollection();
             foreach (Point3d pt in pts) pl.Add(new Point2d(pt.X, pt.Y));

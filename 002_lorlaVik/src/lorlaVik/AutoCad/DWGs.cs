@@ -5,9 +5,9 @@ using System.IO;
 
 using ZwSoft.ZwCAD.DatabaseServices;
 using ZwSoft.ZwCAD.ApplicationServices;
+using Core = ZwSoft.ZwCAD.ApplicationServices.Core;
 using ZwSoft.ZwCAD.Windows;
 
-using lorlaVikCS_DLL.Windows.Controls;
 
 using ZwSoft.ZwCAD.Runtime;
 using System.IO.Compression;

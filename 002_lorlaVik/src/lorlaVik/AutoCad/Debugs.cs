@@ -5,7 +5,6 @@ using ZwSoft.ZwCAD.Geometry;
 using ZwSoft.ZwCAD.DatabaseServices;
 using ZwSoft.ZwCAD.ApplicationServices;
 
-using Cfg = lorlaVik.Cfg;
 using lorlaVik.IO;
 
 namespace lorlaVik.AutoCad

@@ -263,7 +263,7 @@ namespace lorlaVik.AutoCad
             obj.TransformBy(m3d);
             Point3dCollection pts = new Point3dCollection();
             obj.IntersectWith(BoundaryObj, intersect, pts, IntPtr.Zero, IntPtr.Zero);
-            Point3dCollection pts1 = obj.Get();
+            Point3dCollection pts1 = Coords.Get(obj);
             if (pts.Count >= 2)
             {
                 // Only the first and last vertices are moved; interior vertices stay.

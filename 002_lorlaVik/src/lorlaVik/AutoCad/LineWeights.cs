@@ -1,6 +1,4 @@
 using lorlaVik.AutoCad.BaseObject;
-using lorlaVik.DataBaseManager;
-using lorlaVik.Strings;
 using System;
 using System.Collections.Generic;
 

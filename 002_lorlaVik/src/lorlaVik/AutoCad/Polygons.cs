@@ -1,5 +1,4 @@
 using lorlaVik.AutoCad.BaseObject;
-using lorlaVik.AutoCad.Commons;
 using NetTopologySuite.Geometries;
 using NetTopologySuite.Operation.Buffer;
 using System;

@@ -8,12 +8,9 @@ using ZwSoft.ZwCAD.Geometry;
 using ZwSoft.ZwCAD.DatabaseServices;
 using ZwSoft.ZwCAD.ApplicationServices;
 
-using Cfg = MIVELIA.Config.Cfg;
 
-using lorlaVik.Extensions;
 using lorlaVik.IO;
 
-using Xu = MIVELIA.CadObjectExtensions;
 using AcadApp = ZwSoft.ZwCAD.ApplicationServices.Core.Application;
 
 namespace lorlaVik.AutoCad

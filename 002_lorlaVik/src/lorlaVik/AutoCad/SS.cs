@@ -11,7 +11,7 @@ using lorlaVik.AutoCad;
 
 namespace lorlaVik.AutoCad
 {
-    public static class SS
+    public static partial class SS
     {
         public static SelectionSet ToSelectionSet(this IEnumerable<ObjectId> ids)
         {

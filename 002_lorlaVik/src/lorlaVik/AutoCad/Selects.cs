@@ -5,11 +5,6 @@ using ZwSoft.ZwCAD.DatabaseServices;
 using ZwSoft.ZwCAD.EditorInput;
 using ZwSoft.ZwCAD.Geometry;
 using ZwSoft.ZwCAD.Colors;
-using lorlaVik.AutoCAD;
-using gePoints;
-using gdPoints;
-using lorlaVik.Extensions;
-using lorlaVik.Geometrys;
 
 namespace lorlaVik.AutoCad
 {

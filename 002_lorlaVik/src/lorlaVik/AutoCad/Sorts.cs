@@ -5,9 +5,6 @@ using ZwSoft.ZwCAD.DatabaseServices;
 using ZwSoft.ZwCAD.EditorInput;
 using ZwSoft.ZwCAD.Geometry;
 using ZwSoft.ZwCAD.Colors;
-using lorlaVik.AutoCAD;
-using gePoints;
-using gdPoints;
 using System.Data;
 
 namespace lorlaVik.AutoCad

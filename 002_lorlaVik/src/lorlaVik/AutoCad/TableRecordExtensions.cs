@@ -1,5 +1,4 @@
 using System;
-using lorlaVik.Common;
 using ZwSoft.ZwCAD.DatabaseServices;
 using ZwSoft.ZwCAD.GraphicsInterface;
 using ZwSoft.ZwCAD.EditorInput;

@@ -2,13 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using lorlaVik.Exts;
-using lorlaVik.AutoCad.Legacy;
-using lorlaVik.AutoCad.Tables;
 using lorlaVik.AutoCad.ObjectExtents;
-using lorlaVik.Dotm;
-using lorlaVik.Win.AutoCad;
-using lorlaVik.Win.Controls;
 
 using NetTopologySuite.Operation.Polygonize;
 using NetTopologySuite.Algorithm;
@@ -39,7 +33,7 @@ namespace lorlaVik.AutoCad {
         /// <param name="inputdbs"></param>
         /// <param name="smooth"></param>
         /// <returns></returns>
-        public static List<DBObjectCollection> CurveToRegion(DBObjectCollection inputdbs, int smooth = 10) {
+        public static List<DBObjectCollection> CurveToRegion(this DBObjectCollection inputdbs, int smooth = 10) {
             var pts = new Point3dCollection();
             var ds = new List<double>();
             return CurveToRegion(inputdbs, pts, ref ds, smooth);
@@ -461,7 +455,7 @@ namespace lorlaVik.AutoCad {
         /// <param name="dbs"></param>
         /// <param name="smooth"></param>
         /// <returns></returns>
-        public static DBObjectCollection CurveToPolygonizer(DBObjectCollection dbs, int smooth) {
+        public static DBObjectCollection CurveToPolygonizer(this DBObjectCollection dbs, int smooth) {
             var centerpts = new Point3dCollection();
             var ds = new List<double>();
             return CurveToPolygonizer(dbs, centerpts, ref ds, smooth);

@@ -12,6 +12,7 @@ using Entity = ZwSoft.ZwCAD.DatabaseServices.Entity;
 using EntityCollection = ZwSoft.ZwCAD.DatabaseServices.DBObjectCollection;
 using ObjectIdCollection = ZwSoft.ZwCAD.DatabaseServices.ObjectIdCollection;
 using TransactionManager = ZwSoft.ZwCAD.DatabaseServices.TransactionManager;
+using Exception = System.Exception;
 
 namespace lorlaVik.AutoCad
 {

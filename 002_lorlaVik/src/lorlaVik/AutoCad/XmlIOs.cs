@@ -12,6 +12,7 @@ using lorlaVik.AutoCad;
 using System.Security.Cryptography;
 using System.Reflection;
 using System.Windows.Media;
+using Exception = System.Exception;
 
 
 namespace lorlaVik.AutoCad {

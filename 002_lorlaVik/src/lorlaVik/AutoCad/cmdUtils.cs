@@ -13,8 +13,6 @@ using ZwcRx = ZwSoft.ZwCAD.Runtime.RXClass;
 using ZRx = ZwSoft.ZwCAD.Runtime;
 
 using ZwSoft.ZwCAD.EditorInput;
-using static ED.Env;
-using static AcadLib.ExtensionMethods;
 using Application = ZwSoft.ZwCAD.ApplicationServices.Core.Application;
 
 namespace lorlaVik.AutoCad;

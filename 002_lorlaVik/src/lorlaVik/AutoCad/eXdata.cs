@@ -546,7 +546,7 @@ namespace lorlaVik.AutoCad
                 dict.SetAt(key, xrecord);
                 // Registers the new record with the caller's transaction, so it commits or rolls
                 // back with it. A top transaction is required.
-                dict.Database.TransactionManager.TopTransaction.AddNewlyCreatedDBObject(xrecord, addIt: true);
+                dict.Database.TransactionManager.TopTransaction.AddNewlyCreatedDBObject(xrecord, true);
             }
 
             // Null data is allowed and clears the record's contents.

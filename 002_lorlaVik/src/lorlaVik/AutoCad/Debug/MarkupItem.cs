@@ -369,11 +369,11 @@ namespace lorlaVik.AutoCad.Debug
 
         private void doc_CommandWillStart(object sender, CommandEventArgs e)
         {
-            // Because && binds tighter than ||, these are three separate alternatives. ComandEnd
+            // Because && binds tighter than ||, these are three separate alternatives. AnyCommand
             // clears at the start of whichever command runs next.
             if (ClearWhenMode == ClearWhen.Specify && ClearCommands.Any(x => x.ToUpper() == e.GlobalCommandName.ToUpper()) ||
                 ClearWhenMode == ClearWhen.Regen && e.GlobalCommandName.Any("REGEN") ||
-                ClearWhenMode == ClearWhen.ComandEnd)
+                ClearWhenMode == ClearWhen.AnyCommand)
             {
                 Clear();
             }

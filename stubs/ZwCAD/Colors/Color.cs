@@ -5,8 +5,11 @@ namespace ZwSoft.ZwCAD.Colors
 {
     public partial class Color
     {
+        private short index;
         protected internal Color() { }
-        public short ColorIndex => throw new NotImplementedException();
-        public static Color FromColorIndex(ColorMethod colorMethod, short colorIndex) { throw new NotImplementedException(); }
+        /// <summary>The AutoCAD colour index: 0 ByBlock, 1..255, 256 ByLayer.</summary>
+        public short ColorIndex => index;
+        public static Color FromColorIndex(ColorMethod colorMethod, short colorIndex) { return new Color { index = colorIndex }; }
+        public override string ToString() { return index == 256 ? "BYLAYER" : index == 0 ? "BYBLOCK" : index.ToString(); }
     }
 }

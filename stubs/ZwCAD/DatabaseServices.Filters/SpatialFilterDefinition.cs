@@ -3,11 +3,21 @@
 
 namespace ZwSoft.ZwCAD.DatabaseServices.Filters
 {
+    /// <summary>An xclip boundary: points in clip space (two points: opposite corners), its plane's normal and elevation.</summary>
     public partial struct SpatialFilterDefinition
     {
-        public SpatialFilterDefinition(Point2dCollection points, Vector3d normal, double elevation, double frontClip, double backClip, bool enabled) : this() { throw new NotImplementedException(); }
-        public Point2dCollection GetPoints() { throw new NotImplementedException(); }
-        public bool Enabled => throw new NotImplementedException();
-        public double Elevation => throw new NotImplementedException();
+        private readonly Point2d[] points;
+        internal readonly Vector3d normal;
+        private readonly double elevation;
+        private readonly bool enabled;
+        public SpatialFilterDefinition(Point2dCollection points, Vector3d normal, double elevation, double frontClip, double backClip, bool enabled) : this()
+        {
+            var list = new List<Point2d>();
+            foreach (Point2d p in points) list.Add(p);
+            this.points = list.ToArray(); this.normal = normal; this.elevation = elevation; this.enabled = enabled;
+        }
+        public Point2dCollection GetPoints() { return points == null ? null : new Point2dCollection(points); }
+        public bool Enabled => enabled;
+        public double Elevation => elevation;
     }
 }

@@ -5,10 +5,20 @@ namespace ZwSoft.ZwCAD.DatabaseServices
 {
     public partial class AttributeReference : DBText
     {
+        private bool constant;
         public AttributeReference() { }
-        public void SetAttributeFromBlock(AttributeDefinition attributeDefinition, Matrix3d transform) { throw new NotImplementedException(); }
+        internal override string DxfName => "ATTRIB";
+        /// <summary>Takes the definition's tag, text and placement, then moves them by the reference's transform.</summary>
+        public void SetAttributeFromBlock(AttributeDefinition attributeDefinition, Matrix3d transform)
+        {
+            var d = attributeDefinition;
+            Tag = d.Tag; Invisible = d.Invisible; constant = d.Constant;
+            TextString = d.TextString; Height = d.Height; Rotation = d.Rotation; TextStyleId = d.TextStyleId;
+            Position = d.Position; AlignmentPoint = d.AlignmentPoint; HorizontalMode = d.HorizontalMode; VerticalMode = d.VerticalMode;
+            TransformBy(transform);
+        }
         public bool Invisible { get; set; }
-        public bool IsConstant => throw new NotImplementedException();
+        public bool IsConstant => constant;
         public string Tag { get; set; }
     }
 }

@@ -5,7 +5,10 @@ namespace ZwSoft.ZwCAD.DatabaseServices
 {
     public partial struct DBDictionaryEntry
     {
-        public ObjectId Value => throw new NotImplementedException();
-        public string Key => throw new NotImplementedException();
+        private readonly string key;
+        private readonly ObjectId value;
+        internal DBDictionaryEntry(string key, ObjectId value) { this.key = key; this.value = value; }
+        public ObjectId Value => value;
+        public string Key => key;
     }
 }

@@ -3,16 +3,18 @@
 
 namespace ZwSoft.ZwCAD.DatabaseServices
 {
-    public partial class DBObjectCollection : RXObject, IEnumerable
+    /// <summary>A list of objects; disposing it leaves the objects alone.</summary>
+    public partial class DBObjectCollection : DisposableWrapper, IEnumerable
     {
-        public int Add(DBObject value) { throw new NotImplementedException(); }
+        private readonly List<DBObject> items = new List<DBObject>();
+        public int Add(DBObject value) { items.Add(value); return items.Count - 1; }
         public DBObjectCollection() { }
-        public DbObjectCollectionEnumerator GetEnumerator() { throw new NotImplementedException(); }
-        public DBObject this[int index] { get => throw new NotImplementedException(); set => throw new NotImplementedException(); }
-        public bool Contains(DBObject value) { throw new NotImplementedException(); }
-        public void Insert(int index, DBObject value) { throw new NotImplementedException(); }
-        public void Remove(DBObject value) { throw new NotImplementedException(); }
-        public int Count => throw new NotImplementedException();
+        public DbObjectCollectionEnumerator GetEnumerator() { return new DbObjectCollectionEnumerator(items); }
+        public DBObject this[int index] { get => items[index]; set => items[index] = value; }
+        public bool Contains(DBObject value) { return items.Contains(value); }
+        public void Insert(int index, DBObject value) { items.Insert(index, value); }
+        public void Remove(DBObject value) { items.Remove(value); }
+        public int Count => items.Count;
         IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
     }
 }

@@ -6,5 +6,6 @@ namespace ZwSoft.ZwCAD.DatabaseServices
     public partial class DimStyleTableRecord : SymbolTableRecord
     {
         protected internal DimStyleTableRecord() { }
+        internal override string DxfName => "DIMSTYLE";
     }
 }

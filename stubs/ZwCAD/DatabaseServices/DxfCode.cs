@@ -3,5 +3,6 @@
 
 namespace ZwSoft.ZwCAD.DatabaseServices
 {
-    public enum DxfCode { BlockName, ExtendedDataAsciiString, ExtendedDataInteger16, ExtendedDataReal, ExtendedDataRegAppName, ExtendedDataXCoordinate, LayerName, LayoutName, Start }
+    /// <summary>DXF group codes, with the CAD's numbers.</summary>
+    public enum DxfCode { Start = 0, BlockName = 2, LayerName = 8, LayoutName = 410, ExtendedDataAsciiString = 1000, ExtendedDataRegAppName = 1001, ExtendedDataXCoordinate = 1010, ExtendedDataReal = 1040, ExtendedDataInteger16 = 1070 }
 }

@@ -3,9 +3,10 @@
 
 namespace ZwSoft.ZwCAD.DatabaseServices
 {
+    /// <summary>Always empty: the stand-in has no dynamic blocks.</summary>
     public partial class DynamicBlockReferencePropertyCollection : IEnumerable
     {
         protected internal DynamicBlockReferencePropertyCollection() { }
-        public IEnumerator GetEnumerator() { throw new NotImplementedException(); }
+        public IEnumerator GetEnumerator() { return Enumerable.Empty<DynamicBlockReferenceProperty>().GetEnumerator(); }
     }
 }

@@ -5,8 +5,10 @@ namespace ZwSoft.ZwCAD.DatabaseServices
 {
     public partial struct Handle
     {
-        public Handle(long value) : this() { throw new NotImplementedException(); }
-        public string ToString() { throw new NotImplementedException(); }
-        public long Value => throw new NotImplementedException();
+        private readonly long value;
+        public Handle(long value) : this() { this.value = value; }
+        /// <summary>Hexadecimal, upper case, as the CAD writes handles.</summary>
+        public override string ToString() { return value.ToString("X"); }
+        public long Value => value;
     }
 }

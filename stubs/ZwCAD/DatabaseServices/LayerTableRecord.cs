@@ -5,7 +5,13 @@ namespace ZwSoft.ZwCAD.DatabaseServices
 {
     public partial class LayerTableRecord : SymbolTableRecord
     {
-        public LayerTableRecord() { }
+        /// <summary>A new layer: white, plottable, on, thawed, unlocked.</summary>
+        public LayerTableRecord() { Color = Color.FromColorIndex(ColorMethod.ByAci, 7); IsPlottable = true; LineWeight = LineWeight.ByLineWeightDefault; }
+        internal override string DxfName => "LAYER";
+        internal override void OnAddedToDatabase()
+        {
+            if (LinetypeObjectId.IsNull && db.LinetypeTableId.Target is SymbolTable lt && lt.Has("Continuous")) LinetypeObjectId = lt["Continuous"];
+        }
         public bool IsFrozen { get; set; }
         public bool IsLocked { get; set; }
         public bool IsOff { get; set; }

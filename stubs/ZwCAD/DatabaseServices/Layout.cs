@@ -6,6 +6,7 @@ namespace ZwSoft.ZwCAD.DatabaseServices
     public partial class Layout : DBObject
     {
         protected internal Layout() { }
+        internal override string DxfName => "LAYOUT";
         public int TabOrder { get; set; }
         public string LayoutName { get; set; }
     }

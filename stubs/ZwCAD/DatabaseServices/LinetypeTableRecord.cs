@@ -6,5 +6,6 @@ namespace ZwSoft.ZwCAD.DatabaseServices
     public partial class LinetypeTableRecord : SymbolTableRecord
     {
         protected internal LinetypeTableRecord() { }
+        internal override string DxfName => "LTYPE";
     }
 }

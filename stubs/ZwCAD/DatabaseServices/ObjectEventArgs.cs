@@ -5,7 +5,9 @@ namespace ZwSoft.ZwCAD.DatabaseServices
 {
     public partial class ObjectEventArgs : System.EventArgs
     {
+        private readonly DBObject obj;
         protected internal ObjectEventArgs() { }
-        public DBObject DBObject => throw new NotImplementedException();
+        internal ObjectEventArgs(DBObject obj) { this.obj = obj; }
+        public DBObject DBObject => obj;
     }
 }

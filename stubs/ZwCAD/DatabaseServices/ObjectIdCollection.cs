@@ -3,16 +3,17 @@
 
 namespace ZwSoft.ZwCAD.DatabaseServices
 {
-    public partial class ObjectIdCollection : RXObject, IEnumerable
+    public partial class ObjectIdCollection : DisposableWrapper, IEnumerable
     {
-        public int Add(ObjectId value) { throw new NotImplementedException(); }
+        private readonly List<ObjectId> items = new List<ObjectId>();
+        public int Add(ObjectId value) { items.Add(value); return items.Count - 1; }
         public ObjectIdCollection() { }
-        public ObjectIdCollection(ObjectId[] ids) { throw new NotImplementedException(); }
-        public ObjectIdCollectionEnumerator GetEnumerator() { throw new NotImplementedException(); }
-        public ObjectId this[int index] { get => throw new NotImplementedException(); set => throw new NotImplementedException(); }
-        public bool Contains(ObjectId value) { throw new NotImplementedException(); }
-        public void Remove(ObjectId value) { throw new NotImplementedException(); }
-        public int Count => throw new NotImplementedException();
+        public ObjectIdCollection(ObjectId[] ids) { items.AddRange(ids); }
+        public ObjectIdCollectionEnumerator GetEnumerator() { return new ObjectIdCollectionEnumerator(items); }
+        public ObjectId this[int index] { get => items[index]; set => items[index] = value; }
+        public bool Contains(ObjectId value) { return items.Contains(value); }
+        public void Remove(ObjectId value) { items.Remove(value); }
+        public int Count => items.Count;
         IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
     }
 }

@@ -3,6 +3,7 @@
 
 namespace ZwSoft.ZwCAD.DatabaseServices
 {
+    /// <summary>A transaction outside the manager's count: its Commit is final even inside another transaction.</summary>
     public partial class OpenCloseTransaction : Transaction
     {
         protected internal OpenCloseTransaction() { }

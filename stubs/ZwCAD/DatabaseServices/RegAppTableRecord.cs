@@ -6,5 +6,6 @@ namespace ZwSoft.ZwCAD.DatabaseServices
     public partial class RegAppTableRecord : SymbolTableRecord
     {
         public RegAppTableRecord() { }
+        internal override string DxfName => "APPID";
     }
 }

@@ -6,7 +6,12 @@ namespace ZwSoft.ZwCAD.DatabaseServices
     public partial class SymbolUtilityServices
     {
         protected internal SymbolUtilityServices() { }
-        public static ObjectId GetBlockModelSpaceId(Database db) { throw new NotImplementedException(); }
-        public static void ValidateSymbolName(string name, bool allowVerticalBar) { throw new NotImplementedException(); }
+        public static ObjectId GetBlockModelSpaceId(Database db) { return ((BlockTable)db.BlockTableId.Target)["*Model_Space"]; }
+        /// <summary>Refuses an empty name or one holding a character the CAD forbids in symbol names.</summary>
+        public static void ValidateSymbolName(string name, bool allowVerticalBar)
+        {
+            if (string.IsNullOrWhiteSpace(name) || name.IndexOfAny("<>/\\\":;?*,=`".ToCharArray()) >= 0 || (!allowVerticalBar && name.Contains("|")))
+                throw new Runtime.Exception(ErrorStatus.InvalidInput);
+        }
     }
 }

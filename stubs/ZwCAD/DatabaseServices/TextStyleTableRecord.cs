@@ -6,6 +6,7 @@ namespace ZwSoft.ZwCAD.DatabaseServices
     public partial class TextStyleTableRecord : SymbolTableRecord
     {
         public TextStyleTableRecord() { }
+        internal override string DxfName => "STYLE";
         public FontDescriptor Font { get; set; }
         public string FileName { get; set; }
     }

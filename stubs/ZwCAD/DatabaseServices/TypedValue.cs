@@ -3,11 +3,15 @@
 
 namespace ZwSoft.ZwCAD.DatabaseServices
 {
+    /// <summary>A DXF group: its code and value.</summary>
     public partial struct TypedValue
     {
-        public TypedValue(int typeCode, object value) : this() { throw new NotImplementedException(); }
-        public TypedValue(int typeCode) : this() { throw new NotImplementedException(); }
-        public object Value => throw new NotImplementedException();
-        public short TypeCode => throw new NotImplementedException();
+        private readonly short typeCode;
+        private readonly object value;
+        public TypedValue(int typeCode, object value) : this() { this.typeCode = (short)typeCode; this.value = value; }
+        public TypedValue(int typeCode) : this() { this.typeCode = (short)typeCode; }
+        public object Value => value;
+        public short TypeCode => typeCode;
+        public override string ToString() { return "(" + typeCode + "," + value + ")"; }
     }
 }

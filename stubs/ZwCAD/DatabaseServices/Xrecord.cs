@@ -6,6 +6,7 @@ namespace ZwSoft.ZwCAD.DatabaseServices
     public partial class Xrecord : DBObject
     {
         public Xrecord() { }
+        internal override string DxfName => "XRECORD";
         public ResultBuffer Data { get; set; }
     }
 }

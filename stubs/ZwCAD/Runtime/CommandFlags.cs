@@ -1,7 +1,8 @@
 // Stand-in for the ZwCAD .NET API (ZwSoft.ZwCAD.Runtime): CommandFlags.
-// Members that no job reaches throw NotImplementedException.
+// The values are bit flags as in the CAD's API.
 
 namespace ZwSoft.ZwCAD.Runtime
 {
-    public enum CommandFlags { Modal, Redraw, UsePickSet }
+    [Flags]
+    public enum CommandFlags { Modal = 0, UsePickSet = 2, Redraw = 4 }
 }

@@ -1,12 +1,15 @@
 // Stand-in for the ZwCAD .NET API (ZwSoft.ZwCAD.Runtime): CommandMethodAttribute.
-// Members that no job reaches throw NotImplementedException.
+// Marks a command method; the host program (zwcad.exe) reads GlobalName and Flags.
 
 namespace ZwSoft.ZwCAD.Runtime
 {
+    [AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
     public partial class CommandMethodAttribute : System.Attribute
     {
         protected internal CommandMethodAttribute() { }
-        public CommandMethodAttribute(string globalName, CommandFlags flags) { }
-        public CommandMethodAttribute(string globalName) { }
+        public CommandMethodAttribute(string globalName, CommandFlags flags) { GlobalName = globalName; Flags = flags; }
+        public CommandMethodAttribute(string globalName) { GlobalName = globalName; }
+        public string GlobalName { get; }
+        public CommandFlags Flags { get; }
     }
 }

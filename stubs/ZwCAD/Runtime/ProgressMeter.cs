@@ -1,15 +1,15 @@
 // Stand-in for the ZwCAD .NET API (ZwSoft.ZwCAD.Runtime): ProgressMeter.
-// Members that no job reaches throw NotImplementedException.
+// The CAD shows a bar in its status line; the text host shows nothing.
 
 namespace ZwSoft.ZwCAD.Runtime
 {
     public partial class ProgressMeter
     {
-        protected internal ProgressMeter() { }
-        public void MeterProgress() { throw new NotImplementedException(); }
-        public void SetLimit(int max) { throw new NotImplementedException(); }
-        public void Start() { throw new NotImplementedException(); }
-        public void Start(string displayString) { throw new NotImplementedException(); }
-        public void Stop() { throw new NotImplementedException(); }
+        public ProgressMeter() { }
+        public void MeterProgress() { }
+        public void SetLimit(int max) { }
+        public void Start() { }
+        public void Start(string displayString) { }
+        public void Stop() { }
     }
 }

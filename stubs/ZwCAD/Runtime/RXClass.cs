@@ -5,8 +5,17 @@ namespace ZwSoft.ZwCAD.Runtime
 {
     public partial class RXClass : RXObject
     {
+        private readonly string dxfName, name;
         protected internal RXClass() { }
-        public string DxfName => throw new NotImplementedException();
-        public string Name => throw new NotImplementedException();
+        internal RXClass(string dxfName, string name) { this.dxfName = dxfName; this.name = name; }
+        /// <summary>The class of an object: its DXF name and its AcDb class name (AcDbLine, AcDbAttributeDefinition...).</summary>
+        internal static RXClass Of(DBObject o)
+        {
+            string n = o.GetType().Name;
+            if (n.StartsWith("DB")) n = n.Substring(2);
+            return new RXClass(o.DxfName, "AcDb" + n);
+        }
+        public string DxfName => dxfName;
+        public string Name => name;
     }
 }

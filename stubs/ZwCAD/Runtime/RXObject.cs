@@ -6,6 +6,13 @@ namespace ZwSoft.ZwCAD.Runtime
     public abstract partial class RXObject : DisposableWrapper
     {
         protected internal RXObject() { }
-        public virtual object Clone() { throw new NotImplementedException(); }
+        /// <summary>A shallow copy, a wrapper of its own (not disposed, own pointer).</summary>
+        public virtual object Clone()
+        {
+            var c = (RXObject)MemberwiseClone();
+            c.unmanaged = IntPtr.Zero;
+            c.disposed = false;
+            return c;
+        }
     }
 }

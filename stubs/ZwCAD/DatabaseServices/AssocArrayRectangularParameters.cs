@@ -3,7 +3,7 @@
 
 namespace ZwSoft.ZwCAD.DatabaseServices
 {
-    public partial class AssocArrayRectangularParameters
+    public partial class AssocArrayRectangularParameters : AssocArrayParameters
     {
         protected internal AssocArrayRectangularParameters() { }
         public AssocArrayRectangularParameters(double columnSpacing, double rowSpacing, double levelSpacing, int columnCount, int rowCount, int levelCount, double rowElevation, double axesAngle) { throw new NotImplementedException(); }

@@ -5,8 +5,11 @@ namespace ZwSoft.ZwCAD.DatabaseServices
 {
     public partial class BulgeVertex
     {
+        private readonly Point2d vertex;
+        private readonly double bulge;
         protected internal BulgeVertex() { }
-        public double Bulge => throw new NotImplementedException();
-        public Point2d Vertex => throw new NotImplementedException();
+        internal BulgeVertex(Point2d vertex, double bulge) { this.vertex = vertex; this.bulge = bulge; }
+        public double Bulge => bulge;
+        public Point2d Vertex => vertex;
     }
 }

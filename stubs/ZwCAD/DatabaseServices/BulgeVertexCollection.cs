@@ -5,7 +5,9 @@ namespace ZwSoft.ZwCAD.DatabaseServices
 {
     public partial class BulgeVertexCollection : IEnumerable
     {
+        private readonly List<BulgeVertex> items = new List<BulgeVertex>();
         protected internal BulgeVertexCollection() { }
-        public IEnumerator GetEnumerator() { throw new NotImplementedException(); }
+        internal BulgeVertexCollection(IEnumerable<BulgeVertex> items) { this.items.AddRange(items); }
+        public IEnumerator GetEnumerator() { return items.GetEnumerator(); }
     }
 }

@@ -5,7 +5,12 @@ namespace ZwSoft.ZwCAD.DatabaseServices
 {
     public partial class DBPoint : Entity
     {
+        private Point3d p;
         protected internal DBPoint() { }
-        public Point3d Position { get; set; }
+        internal override string DxfName => "POINT";
+        internal override double PlaneZ => p.Z;
+        public Point3d Position { get => p; set { Changing(); p = value; } }
+        public override Extents3d? Bounds => new Extents3d(p, p);
+        public override void TransformBy(Matrix3d transform) { Changing(); p = p.TransformBy(transform); }
     }
 }

@@ -5,6 +5,7 @@ namespace ZwSoft.ZwCAD.DatabaseServices
 {
     public partial class Dimension : Entity
     {
+        internal override string DxfName => "DIMENSION";
         protected internal Dimension() { }
         public Color Dimclrt { get; set; }
     }

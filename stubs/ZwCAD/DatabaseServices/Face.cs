@@ -5,6 +5,7 @@ namespace ZwSoft.ZwCAD.DatabaseServices
 {
     public partial class Face : Entity
     {
+        internal override string DxfName => "3DFACE";
         protected internal Face() { }
     }
 }

@@ -3,11 +3,15 @@
 
 namespace ZwSoft.ZwCAD.DatabaseServices
 {
+    /// <summary>A copy of one loop of a hatch, given as bulge vertices.</summary>
     public partial class HatchLoop
     {
+        private readonly HatchLoopTypes type;
+        private readonly List<(double x, double y, double b)> v;
         protected internal HatchLoop() { }
-        public bool IsPolyline => throw new NotImplementedException();
-        public BulgeVertexCollection Polyline => throw new NotImplementedException();
+        internal HatchLoop(HatchLoopTypes type, List<(double x, double y, double b)> v) { this.type = type; this.v = new List<(double, double, double)>(v); }
+        public bool IsPolyline => true;
+        public BulgeVertexCollection Polyline => new BulgeVertexCollection(v.Select(p => new BulgeVertex(new Point2d(p.x, p.y), p.b)));
         public Curve2dCollection Curves => throw new NotImplementedException();
     }
 }

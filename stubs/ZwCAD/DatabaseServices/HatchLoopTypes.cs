@@ -3,5 +3,6 @@
 
 namespace ZwSoft.ZwCAD.DatabaseServices
 {
-    public enum HatchLoopTypes { Default, External, Outermost, Polyline }
+    [Flags]
+    public enum HatchLoopTypes { Default = 0, External = 1, Polyline = 2, Outermost = 16 }
 }

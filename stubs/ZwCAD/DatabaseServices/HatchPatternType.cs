@@ -3,5 +3,5 @@
 
 namespace ZwSoft.ZwCAD.DatabaseServices
 {
-    public enum HatchPatternType { PreDefined }
+    public enum HatchPatternType { PreDefined = 1 }
 }

@@ -5,6 +5,7 @@ namespace ZwSoft.ZwCAD.DatabaseServices
 {
     public partial class Leader : Curve
     {
+        internal override string DxfName => "LEADER";
         protected internal Leader() { }
     }
 }

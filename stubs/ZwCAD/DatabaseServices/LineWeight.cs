@@ -3,5 +3,5 @@
 
 namespace ZwSoft.ZwCAD.DatabaseServices
 {
-    public enum LineWeight { ByBlock, ByLayer, ByLineWeightDefault, LineWeight000 }
+    public enum LineWeight { ByLineWeightDefault = -3, ByBlock = -2, ByLayer = -1, LineWeight000 = 0 }
 }

@@ -5,6 +5,7 @@ namespace ZwSoft.ZwCAD.DatabaseServices
 {
     public partial class MLeader : Entity
     {
+        internal override string DxfName => "MULTILEADER";
         protected internal MLeader() { }
     }
 }

@@ -5,6 +5,7 @@ namespace ZwSoft.ZwCAD.DatabaseServices
 {
     public partial class Mline : Entity
     {
+        internal override string DxfName => "MLINE";
         protected internal Mline() { }
         public Point3d VertexAt(int index) { throw new NotImplementedException(); }
         public int NumberOfVertices => throw new NotImplementedException();

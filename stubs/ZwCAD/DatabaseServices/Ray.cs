@@ -5,6 +5,7 @@ namespace ZwSoft.ZwCAD.DatabaseServices
 {
     public partial class Ray : Curve
     {
+        internal override string DxfName => "RAY";
         protected internal Ray() { }
         public Point3d BasePoint { get; set; }
     }

@@ -5,6 +5,8 @@ namespace ZwSoft.ZwCAD.DatabaseServices
 {
     public partial struct RegionAreaProperties
     {
-        public Point2d Centroid => throw new NotImplementedException();
+        private readonly Point2d centroid;
+        internal RegionAreaProperties(Point2d centroid) { this.centroid = centroid; }
+        public Point2d Centroid => centroid;
     }
 }

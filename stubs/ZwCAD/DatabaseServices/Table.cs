@@ -5,6 +5,7 @@ namespace ZwSoft.ZwCAD.DatabaseServices
 {
     public partial class Table : BlockReference
     {
+        internal override string DxfName => "ACAD_TABLE";
         public Table() { }
         public void GenerateLayout() { throw new NotImplementedException(); }
         public void SetRowHeight(double height) { throw new NotImplementedException(); }

@@ -3,5 +3,5 @@
 
 namespace ZwSoft.ZwCAD.DatabaseServices
 {
-    public enum TextHorizontalMode { TextCenter, TextLeft, TextRight }
+    public enum TextHorizontalMode { TextLeft = 0, TextCenter = 1, TextRight = 2 }
 }

@@ -3,5 +3,5 @@
 
 namespace ZwSoft.ZwCAD.DatabaseServices
 {
-    public enum TextVerticalMode { TextVerticalMid }
+    public enum TextVerticalMode { TextVerticalMid = 2 }
 }

@@ -5,6 +5,7 @@ namespace ZwSoft.ZwCAD.DatabaseServices
 {
     public partial class Wipeout : Entity
     {
+        internal override string DxfName => "WIPEOUT";
         public Wipeout() { }
         public void SetFrom(Point2dCollection points, Vector3d normal) { throw new NotImplementedException(); }
     }

@@ -5,6 +5,7 @@ namespace ZwSoft.ZwCAD.DatabaseServices
 {
     public partial class Xline : Curve
     {
+        internal override string DxfName => "XLINE";
         protected internal Xline() { }
         public Point3d BasePoint { get; set; }
     }

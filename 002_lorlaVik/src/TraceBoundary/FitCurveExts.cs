@@ -24,7 +24,7 @@ namespace TraceBoundary
             // A zero or negative tolerance would make every multiple zero, so it is raised to
             // 1e-5.
             do_lech_max = do_lech_max < 1e-10 ? 1e-5 : do_lech_max;
-            var cur1 = id.Clone<Curve>();
+            var cur1 = id.Clone() as Curve;
             if (cur1 == null || cur1.Bounds.HasValue == false || cur1.Length() < 0.001) return ids;
             if (cur1 is Spline)
                 cur1 = ((Spline)cur1).ToPolyline();

@@ -23,7 +23,7 @@ namespace TraceBoundary
         static bool _warned = false;
 
         public static string UserName = "";
-        public static DateTime EXP = lorlaVik.Build.Date;
+        public static DateTime EXP = TraceBoundary.Build.Date;
         public static string Licstype = "None";
 
         // ---------------- Public API ----------------

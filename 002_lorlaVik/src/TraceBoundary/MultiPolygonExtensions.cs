@@ -1,4 +1,4 @@
-using MIVELIA.Lib.Acad.CAD_DATABASE;
+using lorlaVik.DataStructure;
 using lorlaVik;
 using NetTopologySuite.Geometries;
 using NetTopologySuite.Operation.Buffer;

@@ -181,7 +181,7 @@ namespace TraceBoundary
             EDs.WriteLine(Defs.T("Khoảng hở tối đa khi dò đường bao.",
                 "Maximum gap for boundary tracing."));
             // The stored gap defaults to 0.01.
-            Vars.Distance("MIVELIA\\LTARC\\", "TBDistance",
+            Vars.Distance("MIVELIA\\SYVAREX\\", "TBDistance",
                 Defs.T("\nNhập khoảng hở tối đa", "\nEnter maximum gap"), null, 0.01, true, false, false);
         }
 
@@ -719,7 +719,7 @@ namespace TraceBoundary
             string hint = report.Suggested > tracer.UsedGap
                 ? (vie ? $" Gợi ý: khe hở {report.Suggested:G3} (TBTP → Cài đặt)."
                        : $" Suggested gap: {report.Suggested:G3} (TBTP > Settings).") : "";
-            if (opt.MarkKind == HoMarkKind.Floating)
+            if (opt.MarkKind == OpenEndMarkKind.Transient)
             {
                 // Đánh dấu tạm thời; Enter để xoá.
                 OpenEndMarker.ShowAndWait(ed,

@@ -2,6 +2,7 @@ using MIVELIA.License.Client.ManagedWrapper;
 using MIVELIA.Updater;
 using System;
 using ZwSoft.ZwCAD.Runtime;
+using Exception = System.Exception;
 
 namespace TraceBoundary
 {

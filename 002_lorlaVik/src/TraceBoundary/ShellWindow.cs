@@ -6,6 +6,7 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Shapes;
+using Ellipse = System.Windows.Shapes.Ellipse;
 using MIVELIA.CadHost;
 using lorlaVik;
 

@@ -226,7 +226,7 @@ namespace TraceBoundary
             o.BridgeEnds = TsBridge.IsChecked == true;
             o.SliverFilter = TsSliver.IsChecked == true;
             o.HintOpenEnds = TsHint.IsChecked == true;
-            o.MarkKind = CbMark.SelectedIndex == 1 ? OpenEndMarkKind.Entity : OpenEndMarkKind.Diamond;
+            o.MarkKind = CbMark.SelectedIndex == 1 ? OpenEndMarkKind.Entity : OpenEndMarkKind.Transient;
             o.OutHatch = TsHatch.IsChecked == true;
             // A blank pattern falls back to SOLID; typed names are stored trimmed and upper-case.
             o.HatchPattern = string.IsNullOrWhiteSpace(CbPattern.Text) ? "SOLID" : CbPattern.Text.Trim().ToUpperInvariant();

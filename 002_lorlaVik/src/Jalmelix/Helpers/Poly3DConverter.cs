@@ -5,6 +5,7 @@ using ZwSoft.ZwCAD.ApplicationServices;
 using ZwSoft.ZwCAD.Geometry;
 using TraceBoundary;
 using lorlaVik;
+using lorlaVik.AutoCad;
 
 namespace Jalmelix.Helpers;
 

@@ -20,7 +20,7 @@ namespace Jalmelix.Helpers
         [CommandMethod("GV", CommandFlags.UsePickSet | CommandFlags.Redraw)]
         public static void RunGomVung()
         {
-            Document doc = Core.Application.DocumentManager.MdiActiveDocument;
+            Document doc = ZwSoft.ZwCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
             Database db = doc.Database;
             Editor ed = doc.Editor;
             // The licence check runs before any prompt. On failure the command ends without

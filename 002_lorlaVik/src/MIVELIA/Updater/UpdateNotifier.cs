@@ -35,7 +35,7 @@ namespace MIVELIA.Updater
                 text += ". Sẽ tự cài khi đóng AutoCAD.";
 
             // Trên VinaCAD dùng toast riêng thay cho bubble.
-            if (MiveliaUpdater.IsVinaCAD) { MiveliaToast.ShowToast("MIVELIA - Có bản cập nhật mới", text, 15); return; }
+            if (MiveliaUpdater.IsVinaCAD) { MiveliaToast.ShowToast("MIVELIA - Có bản cập nhật mới", text, 15000); return; }
             ShowBubble(text, updates);
         }
 

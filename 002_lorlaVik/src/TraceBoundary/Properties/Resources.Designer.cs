@@ -1,4 +1,9 @@
 namespace TraceBoundary.Properties {
+    using System.Resources;
+    using System.Globalization;
+    using System.ComponentModel;
+    
+    
     /// <summary>
     ///   Lớp tài nguyên được gõ mạnh, dùng để tra cứu chuỗi đã bản địa hóa.
     /// </summary>

@@ -195,7 +195,7 @@ namespace lorlaVik.AutoCad {
             if (pm != null) pm.StopPeriod("Exploded Count=" + exploded.Count.ToString(), 5);
 
             // The snapping tolerance for BreakInSets comes from the registry and defaults to 0.01.
-            var distTol = Regs.Get("MIVELIA\\LTARC\\", "TBDistance", 0.01, RegTFType.YesNo);
+            var distTol = Regs.Get("MIVELIA\\SYVAREX\\", "TBDistance", 0.01, RegTFType.YesNo);
             var polyDBS = exploded.BreakInSets(distTol);
             if (pm != null) pm.StopPeriod("BreakInSets Count=" + polyDBS.Count.ToString(), 5);
 

@@ -5,9 +5,11 @@ namespace ZwSoft.ZwCAD.ApplicationServices
 {
     public partial class Application
     {
+        private static readonly StatusBar statusBar = new StatusBar();
         protected internal Application() { }
-        public static DocumentCollection DocumentManager => throw new NotImplementedException();
-        public static StatusBar StatusBar => throw new NotImplementedException();
+        public static DocumentCollection DocumentManager => Core.Application.DocumentManager;
+        public static StatusBar StatusBar => statusBar;
         public static UIBindings UIBindings => throw new NotImplementedException();
+        public static object ZcadApplication => throw new NotImplementedException();
     }
 }

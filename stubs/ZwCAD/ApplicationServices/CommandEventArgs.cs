@@ -6,6 +6,7 @@ namespace ZwSoft.ZwCAD.ApplicationServices
     public partial class CommandEventArgs : System.EventArgs
     {
         protected internal CommandEventArgs() { }
-        public string GlobalCommandName => throw new NotImplementedException();
+        internal CommandEventArgs(string globalCommandName) { GlobalCommandName = globalCommandName; }
+        public string GlobalCommandName { get; }
     }
 }

@@ -6,6 +6,7 @@ namespace ZwSoft.ZwCAD.ApplicationServices
     public partial class DocumentCollectionEventArgs : System.EventArgs
     {
         protected internal DocumentCollectionEventArgs() { }
-        public Document Document => throw new NotImplementedException();
+        internal DocumentCollectionEventArgs(Document document) { Document = document; }
+        public Document Document { get; }
     }
 }

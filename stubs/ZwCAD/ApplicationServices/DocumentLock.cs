@@ -1,5 +1,5 @@
 // Stand-in for the ZwCAD .NET API (ZwSoft.ZwCAD.ApplicationServices): DocumentLock.
-// Members that no job reaches throw NotImplementedException.
+// The host runs one command at a time, so a lock guards nothing.
 
 namespace ZwSoft.ZwCAD.ApplicationServices
 {

@@ -3,8 +3,13 @@
 
 namespace ZwSoft.ZwCAD.EditorInput
 {
-    public partial class CommandResult
+    /// <summary>What Editor.CommandAsync returns; the command has already run, so awaiting it completes at once.</summary>
+    public partial class CommandResult : System.Runtime.CompilerServices.INotifyCompletion
     {
         protected internal CommandResult() { }
+        public CommandResult GetAwaiter() => this;
+        public bool IsCompleted => true;
+        public void GetResult() { }
+        public void OnCompleted(Action continuation) => continuation();
     }
 }

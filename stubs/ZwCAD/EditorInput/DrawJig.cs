@@ -8,5 +8,7 @@ namespace ZwSoft.ZwCAD.EditorInput
         protected internal DrawJig() { }
         protected abstract bool WorldDraw(WorldDraw draw);
         protected abstract SamplerStatus Sampler(JigPrompts prompts);
+        internal SamplerStatus Sample(JigPrompts prompts) => Sampler(prompts);
+        internal bool Draw(WorldDraw draw) => WorldDraw(draw);
     }
 }

@@ -6,6 +6,6 @@ namespace ZwSoft.ZwCAD.EditorInput
     public partial class JigPromptAngleOptions : JigPromptGeometryOptions
     {
         protected internal JigPromptAngleOptions() { }
-        public JigPromptAngleOptions(string message) { throw new NotImplementedException(); }
+        public JigPromptAngleOptions(string message) { Message = message; }
     }
 }

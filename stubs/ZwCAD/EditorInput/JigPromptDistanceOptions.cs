@@ -6,6 +6,6 @@ namespace ZwSoft.ZwCAD.EditorInput
     public partial class JigPromptDistanceOptions : JigPromptGeometryOptions
     {
         protected internal JigPromptDistanceOptions() { }
-        public JigPromptDistanceOptions(string message) { throw new NotImplementedException(); }
+        public JigPromptDistanceOptions(string message) { Message = message; }
     }
 }

@@ -5,10 +5,12 @@ namespace ZwSoft.ZwCAD.EditorInput
 {
     public abstract partial class JigPromptOptions
     {
+        private KeywordCollection keywords;
+        internal string Message;
         protected internal JigPromptOptions() { }
         public bool AppendKeywordsToMessage { get; set; }
         public CursorType Cursor { get; set; }
-        public KeywordCollection Keywords => throw new NotImplementedException();
+        public KeywordCollection Keywords => keywords ?? (keywords = new KeywordCollection());
         public UserInputControls UserInputControls { get; set; }
     }
 }

@@ -6,6 +6,6 @@ namespace ZwSoft.ZwCAD.EditorInput
     public partial class JigPromptPointOptions : JigPromptGeometryOptions
     {
         protected internal JigPromptPointOptions() { }
-        public JigPromptPointOptions(string message) { throw new NotImplementedException(); }
+        public JigPromptPointOptions(string message) { Message = message; }
     }
 }

@@ -5,8 +5,8 @@ namespace ZwSoft.ZwCAD.EditorInput
 {
     public partial class PromptAngleOptions : PromptOptions
     {
-        protected internal PromptAngleOptions() { }
-        public PromptAngleOptions(string message) { throw new NotImplementedException(); }
+        protected internal PromptAngleOptions() { AllowZero = true; }
+        public PromptAngleOptions(string message) : this() { Message = message; }
         public bool AllowNone { get; set; }
         public bool AllowZero { get; set; }
         public bool UseBasePoint { get; set; }

@@ -6,7 +6,7 @@ namespace ZwSoft.ZwCAD.EditorInput
     public partial class PromptDistanceOptions : PromptNumericalOptions
     {
         protected internal PromptDistanceOptions() { }
-        public PromptDistanceOptions(string message) { throw new NotImplementedException(); }
+        public PromptDistanceOptions(string message) { Message = message; }
         public bool UseBasePoint { get; set; }
         public double DefaultValue { get; set; }
         public Point3d BasePoint { get; set; }

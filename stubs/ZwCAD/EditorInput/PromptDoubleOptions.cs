@@ -6,7 +6,7 @@ namespace ZwSoft.ZwCAD.EditorInput
     public partial class PromptDoubleOptions : PromptNumericalOptions
     {
         protected internal PromptDoubleOptions() { }
-        public PromptDoubleOptions(string message) { throw new NotImplementedException(); }
+        public PromptDoubleOptions(string message) { Message = message; }
         public double DefaultValue { get; set; }
     }
 }

@@ -6,6 +6,6 @@ namespace ZwSoft.ZwCAD.EditorInput
     public partial class PromptDoubleResult : PromptResult
     {
         protected internal PromptDoubleResult() { }
-        public double Value => throw new NotImplementedException();
+        public double Value { get; internal set; }
     }
 }

@@ -6,6 +6,6 @@ namespace ZwSoft.ZwCAD.EditorInput
     public partial class PromptEntityResult : PromptResult
     {
         protected internal PromptEntityResult() { }
-        public ObjectId ObjectId => throw new NotImplementedException();
+        public ObjectId ObjectId { get; internal set; }
     }
 }

@@ -6,9 +6,9 @@ namespace ZwSoft.ZwCAD.EditorInput
     public partial class PromptIntegerOptions : PromptNumericalOptions
     {
         protected internal PromptIntegerOptions() { }
-        public PromptIntegerOptions(string message) { throw new NotImplementedException(); }
+        public PromptIntegerOptions(string message) { Message = message; }
         public int DefaultValue { get; set; }
-        public int LowerLimit { get; set; }
-        public int UpperLimit { get; set; }
+        public int LowerLimit { get; set; } = int.MinValue;
+        public int UpperLimit { get; set; } = int.MaxValue;
     }
 }

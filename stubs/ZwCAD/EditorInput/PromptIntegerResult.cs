@@ -6,6 +6,6 @@ namespace ZwSoft.ZwCAD.EditorInput
     public partial class PromptIntegerResult : PromptResult
     {
         protected internal PromptIntegerResult() { }
-        public int Value => throw new NotImplementedException();
+        public int Value { get; internal set; }
     }
 }

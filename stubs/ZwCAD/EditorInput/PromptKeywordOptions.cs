@@ -6,7 +6,7 @@ namespace ZwSoft.ZwCAD.EditorInput
     public partial class PromptKeywordOptions : PromptOptions
     {
         protected internal PromptKeywordOptions() { }
-        public PromptKeywordOptions(string message) { throw new NotImplementedException(); }
+        public PromptKeywordOptions(string message) { Message = message; }
         public bool AllowNone { get; set; }
     }
 }

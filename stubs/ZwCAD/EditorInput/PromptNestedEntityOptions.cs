@@ -6,7 +6,7 @@ namespace ZwSoft.ZwCAD.EditorInput
     public partial class PromptNestedEntityOptions : PromptOptions
     {
         protected internal PromptNestedEntityOptions() { }
-        public PromptNestedEntityOptions(string message) { throw new NotImplementedException(); }
+        public PromptNestedEntityOptions(string message) { Message = message; }
         public bool AllowNone { get; set; }
     }
 }

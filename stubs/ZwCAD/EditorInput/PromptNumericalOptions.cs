@@ -6,9 +6,9 @@ namespace ZwSoft.ZwCAD.EditorInput
     public abstract partial class PromptNumericalOptions : PromptOptions
     {
         protected internal PromptNumericalOptions() { }
-        public bool AllowNegative { get; set; }
+        public bool AllowNegative { get; set; } = true;
         public bool AllowNone { get; set; }
-        public bool AllowZero { get; set; }
+        public bool AllowZero { get; set; } = true;
         public bool UseDefaultValue { get; set; }
     }
 }

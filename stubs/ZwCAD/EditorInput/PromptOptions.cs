@@ -5,9 +5,10 @@ namespace ZwSoft.ZwCAD.EditorInput
 {
     public abstract partial class PromptOptions
     {
+        private KeywordCollection keywords;
         protected internal PromptOptions() { }
         public bool AppendKeywordsToMessage { get; set; }
-        public KeywordCollection Keywords => throw new NotImplementedException();
+        public KeywordCollection Keywords => keywords ?? (keywords = new KeywordCollection());
         public string Message { get; set; }
     }
 }

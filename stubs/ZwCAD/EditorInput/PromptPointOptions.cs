@@ -6,7 +6,7 @@ namespace ZwSoft.ZwCAD.EditorInput
     public partial class PromptPointOptions : PromptCornerOptions
     {
         protected internal PromptPointOptions() { }
-        public PromptPointOptions(string message) { throw new NotImplementedException(); }
+        public PromptPointOptions(string message) { Message = message; }
         public bool UseBasePoint { get; set; }
     }
 }

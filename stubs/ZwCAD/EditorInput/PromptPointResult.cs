@@ -6,6 +6,6 @@ namespace ZwSoft.ZwCAD.EditorInput
     public partial class PromptPointResult : PromptResult
     {
         protected internal PromptPointResult() { }
-        public Point3d Value => throw new NotImplementedException();
+        public Point3d Value { get; internal set; }
     }
 }

@@ -6,7 +6,7 @@ namespace ZwSoft.ZwCAD.EditorInput
     public partial class PromptResult
     {
         protected internal PromptResult() { }
-        public PromptStatus Status => throw new NotImplementedException();
-        public string StringResult => throw new NotImplementedException();
+        public PromptStatus Status { get; internal set; }
+        public string StringResult { get; internal set; }
     }
 }

@@ -3,9 +3,9 @@
 
 namespace ZwSoft.ZwCAD.EditorInput
 {
-    public partial class PromptSelectionResult
+    public partial class PromptSelectionResult : PromptResult
     {
         protected internal PromptSelectionResult() { }
-        public SelectionSet Value => throw new NotImplementedException();
+        public SelectionSet Value { get; internal set; }
     }
 }

@@ -3,5 +3,5 @@
 
 namespace ZwSoft.ZwCAD.EditorInput
 {
-    public enum PromptStatus { Error, Keyword, None, OK }
+    public enum PromptStatus { Error, Keyword, None, OK, Cancel }
 }

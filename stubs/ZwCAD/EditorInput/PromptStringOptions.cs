@@ -6,7 +6,7 @@ namespace ZwSoft.ZwCAD.EditorInput
     public partial class PromptStringOptions : PromptOptions
     {
         protected internal PromptStringOptions() { }
-        public PromptStringOptions(string message) { throw new NotImplementedException(); }
+        public PromptStringOptions(string message) { Message = message; }
         public bool AllowSpaces { get; set; }
         public bool UseDefaultValue { get; set; }
         public string DefaultValue { get; set; }

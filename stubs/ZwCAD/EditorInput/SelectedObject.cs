@@ -6,6 +6,6 @@ namespace ZwSoft.ZwCAD.EditorInput
     public partial class SelectedObject
     {
         protected internal SelectedObject() { }
-        public ObjectId ObjectId => throw new NotImplementedException();
+        public ObjectId ObjectId { get; internal set; }
     }
 }

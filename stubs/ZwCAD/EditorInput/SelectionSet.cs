@@ -5,10 +5,16 @@ namespace ZwSoft.ZwCAD.EditorInput
 {
     public partial class SelectionSet : IEnumerable
     {
+        private readonly List<SelectedObject> items = new List<SelectedObject>();
         protected internal SelectionSet() { }
-        public IEnumerator GetEnumerator() { throw new NotImplementedException(); }
-        public SelectedObject this[int index] { get => throw new NotImplementedException(); }
-        public ObjectId[] GetObjectIds() { throw new NotImplementedException(); }
-        public static SelectionSet FromObjectIds(ObjectId[] ids) { throw new NotImplementedException(); }
+        public IEnumerator GetEnumerator() => items.GetEnumerator();
+        public SelectedObject this[int index] { get => items[index]; }
+        public ObjectId[] GetObjectIds() => items.Select(o => o.ObjectId).ToArray();
+        public static SelectionSet FromObjectIds(ObjectId[] ids)
+        {
+            var s = new SelectionSet();
+            s.items.AddRange(ids.Select(id => new SelectedObject { ObjectId = id }));
+            return s;
+        }
     }
 }

@@ -6,6 +6,6 @@ namespace ZwSoft.ZwCAD.EditorInput
     public partial class SelectionTextInputEventArgs : System.EventArgs
     {
         protected internal SelectionTextInputEventArgs() { }
-        public string Input => throw new NotImplementedException();
+        public string Input { get; internal set; }
     }
 }

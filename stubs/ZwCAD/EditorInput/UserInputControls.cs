@@ -1,7 +1,8 @@
 // Stand-in for the ZwCAD .NET API (ZwSoft.ZwCAD.EditorInput): UserInputControls.
-// Members that no job reaches throw NotImplementedException.
+// The values are bit flags as in the CAD's API.
 
 namespace ZwSoft.ZwCAD.EditorInput
 {
-    public enum UserInputControls { Accept3dCoordinates, NoZeroResponseAccepted, NullResponseAccepted, UseBasePointElevation }
+    [Flags]
+    public enum UserInputControls { NullResponseAccepted = 2, NoZeroResponseAccepted = 32, Accept3dCoordinates = 128, UseBasePointElevation = 16384 }
 }

@@ -1,11 +1,11 @@
 // Stand-in for the ZwCAD .NET API (ZwSoft.ZwCAD.GraphicsInterface): WorldDraw.
-// Members that no job reaches throw NotImplementedException.
+// What jigs draw through; the text host draws nothing.
 
 namespace ZwSoft.ZwCAD.GraphicsInterface
 {
     public abstract partial class WorldDraw
     {
         protected internal WorldDraw() { }
-        public WorldGeometry Geometry => throw new NotImplementedException();
+        public WorldGeometry Geometry { get; } = new WorldGeometry();
     }
 }

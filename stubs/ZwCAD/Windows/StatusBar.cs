@@ -1,12 +1,12 @@
 // Stand-in for the ZwCAD .NET API (ZwSoft.ZwCAD.Windows): StatusBar.
-// Members that no job reaches throw NotImplementedException.
+// The text host has no status bar to redraw.
 
 namespace ZwSoft.ZwCAD.Windows
 {
     public partial class StatusBar
     {
         protected internal StatusBar() { }
-        public void Update() { throw new NotImplementedException(); }
-        public TrayItemCollection TrayItems => throw new NotImplementedException();
+        public void Update() { }
+        public TrayItemCollection TrayItems { get; } = new TrayItemCollection();
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for the ZwCAD .NET API (ZwSoft.ZwCAD.Windows): TrayItem.
-// Members that no job reaches throw NotImplementedException.
+// A bubble window is printed on the command line.
 
 namespace ZwSoft.ZwCAD.Windows
 {
@@ -7,7 +7,9 @@ namespace ZwSoft.ZwCAD.Windows
     {
         public TrayItem() { }
         public event StatusBarMouseDownEventHandler MouseDown;
-        public void ShowBubbleWindow(TrayItemBubbleWindow bubble) { throw new NotImplementedException(); }
+        public void ShowBubbleWindow(TrayItemBubbleWindow bubble) =>
+            CommandLine.Write("\n[Bubble] " + bubble.Title + ": " + bubble.Text +
+                (string.IsNullOrEmpty(bubble.HyperText) ? "" : " (" + bubble.HyperText + ": " + bubble.HyperLink + ")") + "\n");
         public bool Visible { get; set; }
         public Icon Icon { get; set; }
         public string ToolTipText { get; set; }

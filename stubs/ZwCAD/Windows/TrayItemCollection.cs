@@ -5,8 +5,13 @@ namespace ZwSoft.ZwCAD.Windows
 {
     public partial class TrayItemCollection
     {
+        internal readonly List<TrayItem> Items = new List<TrayItem>();
         protected internal TrayItemCollection() { }
-        public int Add(TrayItem value) { throw new NotImplementedException(); }
-        public void Remove(TrayItem value) { throw new NotImplementedException(); }
+        public int Add(TrayItem value)
+        {
+            Items.Add(value);
+            return Items.Count - 1;
+        }
+        public void Remove(TrayItem value) => Items.Remove(value);
     }
 }

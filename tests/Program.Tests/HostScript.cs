@@ -17,6 +17,17 @@ namespace Program.Tests
         /// <summary>The drawing of the last run, taken as the host closes it.</summary>
         public static Database Drawing;
 
+        /// <summary>
+        /// The plug-in's updater checks a manifest a minute after loading: unless a manifest is
+        /// set already, it is pointed at this machine, so no test calls the address in the code.
+        /// </summary>
+        static HostScript()
+        {
+            using (var key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"Software\MIVELIA\Updater"))
+                if (key.GetValue("ManifestUrl") == null)
+                    key.SetValue("ManifestUrl", Path.Combine(Path.GetTempPath(), "no-manifest.json"));
+        }
+
         public static string Run(string script, bool licensed = true)
         {
             TraceBoundary.Lics.StoreSessionOk = licensed;

@@ -223,7 +223,7 @@ namespace MIVELIA.Updater
                 // install on close".
                 QueueInstalls(updates);
                 // Không tự cài trong lúc CAD đang mở — hỏi trước, cài sau.
-                _ui.BeginInvoke((Action)(() => Notify(updates)));
+                _ui.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, (Action)(() => Notify(updates)));
             }
             catch (Exception) { } // không bao giờ quăng lỗi ra ngoài timer
         }

@@ -10,9 +10,12 @@ namespace MIVELIA.License.Client.ManagedWrapper
     {
         const string Refused = "No licence: the licence stand-in refuses every check";
 
-        public static void Initialize(string appCode) { }
+        /// <summary>The app the client was initialised for; the account logout ends it.</summary>
+        static string session;
 
-        public static void AccountLogout(string appCode) { }
+        public static void Initialize(string appCode) { session = appCode; }
+
+        public static void AccountLogout(string appCode) { if (session == appCode) session = null; }
 
         public static VerificationResult VerifyUnified(string appCode)
         {

@@ -65,6 +65,19 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void LTA_ClosedSquare_GivesOneClosedOutlineBesideTheOriginal()
+        {
+            HostScript.Run(Pline(P(0, 0, 30, 0, 30, 30, 0, 30), true) + "LTA\n0.5\nALL\n\nNo\n");
+
+            var all = Entities().Cast<Polyline>().ToList();
+            Assert.Equal(2, all.Count);
+            var pl = all[1];
+            Assert.True(pl.Closed);
+            Assert.Equal(120, pl.GetDistanceAtParameter(pl.EndParam), 6);
+            Assert.Equal(900, pl.Area, 6);
+        }
+
+        [Fact]
         public void FitC_ArcAndLineSamples_DrawsOneArcAndLinesEndToEnd()
         {
             lorlaVik.Regs.Set("MIVELIA\\LTARC\\", "DoLechMax", 0.8);

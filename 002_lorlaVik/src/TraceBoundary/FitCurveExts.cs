@@ -256,8 +256,9 @@ namespace TraceBoundary
 
 
             var crvDbL = crv.LastOrDefault();
-            // Bridge any gap between the end of the last fitted piece and the last point.
-            if (crvDbL != null && crv.Last().EndPoint.Dist2d(pts.Last(1)) > 0.00001)
+            // On an open point list, bridge any gap between the end of the last fitted piece and
+            // the last point; a closed list was joined above.
+            if (crvDbL != null && pts[0].Dist2d(pts.Last(1)) >= 0.00001 && crv.Last().EndPoint.Dist2d(pts.Last(1)) > 0.00001)
             {
                 lns.Add(new Line(crvDbL.EndPoint, pts.Last(1)));
                 lns.Last().ColorIndex = 150;

@@ -54,7 +54,7 @@ public static class Poly3DConverter
                     poly2d.Layer = poly3d.Layer;
                     poly2d.Color = poly3d.Color;
                     poly2d.Linetype = poly3d.Linetype;
-                    poly2d.Closed = true;
+                    poly2d.Closed = poly3d.Closed;
 
                     int i = 0;
                     foreach (ObjectId vid in poly3d)

@@ -34,9 +34,9 @@ namespace Jalmelix.Helpers
                     foreach (var pLId in PLIds)
                     {
                         Polyline sourcePoly = tr.GetObject(pLId, OpenMode.ForRead) as Polyline;
-                        // Returning here ends the whole command, including any outlines still left
-                        // in the selection.
-                        if (sourcePoly == null || !sourcePoly.Closed) { return; }
+                        // Entries that are not closed polylines are skipped, and the rest of the
+                        // selection is still processed.
+                        if (sourcePoly == null || !sourcePoly.Closed) { continue; }
 
                         // Thực hiện dọn dẹp và tính toán tim đường
                         Polyline centerLine = CreateFinalCenterline(sourcePoly);
@@ -233,10 +233,10 @@ namespace Jalmelix.Helpers
                 if (dest.NumberOfVertices > 0 && p.GetDistanceTo(dest.GetPoint2dAt(dest.NumberOfVertices - 1)) < tol) continue;
                 // Drops a final vertex that repeats the first, so the closing segment is not
                 // zero-length.
-                if (i == n - 1 && p.GetDistanceTo(dest.GetPoint2dAt(0)) < tol) continue;
+                if (i == n - 1 && p.GetDistanceTo(dest.GetPoint2dAt(0)) < tol) { dest.Closed = true; continue; }
                 dest.AddVertexAt(dest.NumberOfVertices, p, source.GetBulgeAt(i), 0, 0);
             }
-            dest.Closed = source.Closed;
+            dest.Closed = source.Closed || dest.Closed;
             return dest;
         }
 

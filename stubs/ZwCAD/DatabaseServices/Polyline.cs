@@ -35,6 +35,8 @@ namespace ZwSoft.ZwCAD.DatabaseServices
         private void Check(int i, int count) { if (i < 0 || i >= count) throw Cg.Err(ErrorStatus.InvalidIndex); }
 
         public double GetBulgeAt(int index) { Check(index, vs.Count); return vs[index].B; }
+        public double GetStartWidthAt(int index) { Check(index, vs.Count); return vs[index].S; }
+        public double GetEndWidthAt(int index) { Check(index, vs.Count); return vs[index].E; }
         public LineSegment3d GetLineSegmentAt(int value)
         {
             Check(value, Segs);

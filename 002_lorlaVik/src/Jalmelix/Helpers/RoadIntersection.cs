@@ -45,6 +45,7 @@ namespace Jalmelix.Helpers
                 }
 
                 List<Curve> allSplitSegments = new List<Curve>();
+                HashSet<Curve> splitPieces = new HashSet<Curve>();
 
                 foreach (var poly in polyList)
                 {
@@ -79,7 +80,7 @@ namespace Jalmelix.Helpers
                         try
                         {
                             var parts = poly.GetSplitCurves(intPoints);
-                            foreach (var p in parts) allSplitSegments.Add((Curve)p);
+                            foreach (var p in parts) { allSplitSegments.Add((Curve)p); splitPieces.Add((Curve)p); }
                         }
                         catch { allSplitSegments.Add((Curve)poly.Clone()); }
                     }
@@ -94,13 +95,13 @@ namespace Jalmelix.Helpers
                 {
                     // Distance at EndParam is the full length of the piece.
                     double len = seg.GetDistanceAtParameter(seg.EndParam);
-                    Point3d mid = seg.GetPointAtParameter((seg.StartParam + seg.EndParam) / 2.0);
 
-                    // Kiểm tra điểm giữa có nằm trên đường gốc nào không
-                    bool isOnOriginal = polyList.Any(src => (mid.DistanceTo(src.GetClosestPointTo(mid, false)) < 0.05));
+                    // Only a piece cut off at a crossing counts; a polyline that crosses nothing
+                    // is kept whole.
+                    bool isSplitPiece = splitPieces.Contains(seg);
 
-                    // Nếu quá ngắn (< 30m) VÀ nằm trên đường gốc
-                    if (len < 30.0 && isOnOriginal)
+                    // Too short (< 30m) and cut off at a crossing.
+                    if (len < 30.0 && isSplitPiece)
                     {
                         // Dropped pieces never enter the database, so they are disposed here.
                         seg.Dispose(); // Xóa ra khỏi bộ nhớ
@@ -131,16 +132,20 @@ namespace Jalmelix.Helpers
         {
             Polyline dest = new Polyline();
             dest.SetDatabaseDefaults();
+            dest.Normal = source.Normal;
+            dest.Elevation = source.Elevation;
             for (int i = 0; i < source.NumberOfVertices; i++)
             {
                 Point2d pt = source.GetPoint2dAt(i);
                 if (dest.NumberOfVertices > 0 && pt.GetDistanceTo(dest.GetPoint2dAt(dest.NumberOfVertices - 1)) < 0.001) continue;
-                dest.AddVertexAt(dest.NumberOfVertices, pt, source.GetBulgeAt(i), 0, 0);
+                dest.AddVertexAt(dest.NumberOfVertices, pt, source.GetBulgeAt(i), source.GetStartWidthAt(i), source.GetEndWidthAt(i));
             }
             dest.Closed = source.Closed;
             // Layer and colour are copied so the split pieces keep the original look.
             dest.Layer = source.Layer;
             dest.Color = source.Color;
+            dest.Linetype = source.Linetype;
+            dest.LinetypeScale = source.LinetypeScale;
             return dest;
         }
     }

@@ -98,7 +98,7 @@ namespace MIVELIA.TraceBoundary
         /// </summary>
         private static double Idx(double v, double o, double c)
         {
-            double r = Math.Floor((v - o) / c);
+            double r = Math.Floor((Math.Max(-double.MaxValue, Math.Min(double.MaxValue, v)) - o) / c);
             // Clamping also maps infinite coordinates into range.
             return r < -IndexLimit ? -IndexLimit : r > IndexLimit ? IndexLimit : r;
         }
@@ -136,9 +136,10 @@ namespace MIVELIA.TraceBoundary
                 double y0 = Idx(b.MinY, oy, lv.Cell);
                 double y1 = Idx(b.MaxY, oy, lv.Cell);
                 // Cells are counted in double so wide boxes cannot overflow. Example: a 0..20 box
-                // with cell 1 spans 441 cells, so it moves to level 1 (cell 8) and spans 9. Level
-                // 60 stops the climb. Each item lives on exactly one level.
-                if ((x1 - x0 + 1) * (y1 - y0 + 1) <= MaxCellsPerItem || k >= 60)
+                // with cell 1 spans 441 cells, so it moves to level 1 (cell 8) and spans 9. The
+                // climb stops at the level whose next cell would overflow. Each item lives on
+                // exactly one level.
+                if ((x1 - x0 + 1) * (y1 - y0 + 1) <= MaxCellsPerItem || double.IsInfinity(lv.Cell * LevelStep))
                 {
                     lv.Items.Add(id);
                     for (long ix = (long)x0; ix <= x1; ix++)

@@ -336,7 +336,7 @@ namespace MIVELIA.Wpf.Shell
                 var tb = kv.Key as TextBlock;
                 if (tb != null) { tb.Text = t; continue; }
                 var hdr = kv.Key as HeaderedContentControl;
-                if (hdr != null) { hdr.Header = t; continue; }
+                if (hdr != null && hdr.Header is string) { hdr.Header = t; continue; }
                 var cc = kv.Key as ContentControl;
                 if (cc != null) cc.Content = t;
             }

@@ -320,7 +320,7 @@ namespace TraceBoundary
         public static List<Point3dCollection> PurgePtss(List<Point3dCollection> ptss, int smooth = 7)
         {
             List<Point3dCollection> ptss1 = new List<Point3dCollection>();
-            string uniquePts = "";
+            HashSet<string> uniquePts = new HashSet<string>();
             foreach (Point3dCollection pp in ptss)
             {
                 Point3d pt0 = Coords.Round(pp[0], smooth);
@@ -334,8 +334,8 @@ namespace TraceBoundary
                     string l2 = pt1.X.ToString() + "," + pt1.Y.ToString() + " " + pt0.X.ToString() + "," + pt0.Y.ToString();
                     if (!uniquePts.Contains(l) && !uniquePts.Contains(l2))
                     {
-                        uniquePts += l + "\n";
-                        uniquePts += l2 + "\n";
+                        uniquePts.Add(l);
+                        uniquePts.Add(l2);
                         ptss1.Add(pp);
                     }
                 }

@@ -50,6 +50,7 @@ namespace TraceBoundary
                 {
                     foreach (TraceRegion r in items)
                     {
+                        int before = ids.Count;
                         try
                         {
                             Hatch h = new Hatch();
@@ -70,6 +71,11 @@ namespace TraceBoundary
                         catch (ZwSoft.ZwCAD.Runtime.Exception)
                         {
                             // degenerate region — skip it, keep the other regions
+                            if (ids.Count > before)
+                            {
+                                tr.GetObject(ids[before], OpenMode.ForWrite).Erase();
+                                ids.RemoveAt(before);
+                            }
                         }
                     }
                 }

@@ -43,6 +43,7 @@ namespace lordeTro
                 case System.Windows.MessageBoxButton.OK: ret = Show(message, title1, "OK", "", ""); break;
                 case System.Windows.MessageBoxButton.YesNoCancel: ret = Show(message, title1, "Yes", "No", "Cancel"); break;
                 case System.Windows.MessageBoxButton.OKCancel: ret = Show(message, title1, "OK", "Cancel"); break;
+                case System.Windows.MessageBoxButton.YesNo: ret = Show(message, title1, "Yes", "No"); break;
                 default: ret = Show(message, title1, "OK", ""); break;
             }
             MessageBoxResult mbr = System.Windows.MessageBoxResult.OK;

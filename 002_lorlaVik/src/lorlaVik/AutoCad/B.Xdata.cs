@@ -82,8 +82,8 @@ namespace lorlaVik.AutoCad
                 }
                 else if (o is int i)
                 {
-                    // 1070 is the 16-bit integer group.
-                    rb.Add(new TypedValue(1070, o));
+                    // 1071 is the 32-bit integer group.
+                    rb.Add(new TypedValue(1071, o));
                 }
                 else if (o is double d)
                 {

@@ -53,7 +53,7 @@ namespace lorlaVik.AutoCad.BaseObject
 
         public bool CrossP(List<Ln3d> thatlns, Intersect it = Intersect.OnBothOperands)
         {
-            return Ln3dList.CrossP(thatlns, Intersect.OnBothOperands);
+            return Ln3dList.CrossP(thatlns, it);
         }
     }
 }

@@ -46,6 +46,8 @@ namespace ZwSoft.ZwCAD.DatabaseServices
         }
         public void UpgradeOpen() { Database.Touch(this); }
         public bool IsErased => erased;
+        /// <summary>Not in a database, or opened for write (or appended) in an active transaction.</summary>
+        public bool IsWriteEnabled => db == null || db.TransactionManager.active.Any(t => t.OpenForWrite(this));
         public Database Database => db;
         public Drawable Drawable => this;
         public ObjectId ExtensionDictionary => extDict;

@@ -43,6 +43,7 @@ namespace ZwSoft.ZwCAD.DatabaseServices
 
         internal void Snapshot(DBObject o) { if (!appendedSet.Contains(o) && !snapshots.ContainsKey(o)) snapshots.Add(o, o.TakeSnapshot()); }
         internal void RecordAppend(DBObject o) { if (appendedSet.Add(o)) appended.Add(o); }
+        internal bool OpenForWrite(DBObject o) { return snapshots.ContainsKey(o) || appendedSet.Contains(o); }
 
         private void End(bool commit)
         {

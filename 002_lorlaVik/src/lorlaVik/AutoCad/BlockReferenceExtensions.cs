@@ -265,7 +265,7 @@ namespace lorlaVik.AutoCad
             // Pieces are added before the reference is erased. UpgradeOpen is needed because
             // callers may open br for read.
             ids = br.Burst().ToDatabase(tr, btr, -1);
-            br.UpgradeOpen();
+            if (!br.IsWriteEnabled) br.UpgradeOpen();
             br.Erase();
             return ids;
         }
@@ -280,7 +280,7 @@ namespace lorlaVik.AutoCad
 
             var objs = br.Burst();
             objs.ToDatabase(tr, btr, -1);
-            br.UpgradeOpen();
+            if (!br.IsWriteEnabled) br.UpgradeOpen();
             br.Erase();
             return objs;
         }
@@ -307,6 +307,7 @@ namespace lorlaVik.AutoCad
                     // Constant attribute definitions sit in block coordinates. So everything is
                     // built with the block at identity and moved back together. If this throws,
                     // nothing is moved back.
+                    if (!br.IsWriteEnabled) br.UpgradeOpen();
                     br.TransformBy(br.BlockTransform.Inverse());
                     sucessfullyXfm = true;
                 }

@@ -199,8 +199,9 @@ public static class Blocks
             BlockReference br = trans.GetObject(id, OpenMode.ForRead, false) as BlockReference;
             if (br != null)
             {
+                returnstring = br.Attribute(tag, value);
                 trans.Commit();
-                return br.Attribute(tag, value);
+                return returnstring;
             }
             trans.Commit();
         }
@@ -287,11 +288,12 @@ public static class Blocks
         
         using (Transaction trans = HostApplicationServices.WorkingDatabase.TransactionManager.StartTransaction())
         {
-            BlockReference br = trans.GetObject(id, OpenMode.ForRead, false) as BlockReference;
+            BlockReference br = trans.GetObject(id, value == null ? OpenMode.ForRead : OpenMode.ForWrite, false, true) as BlockReference;
             if (br != null)
             {
+                property = br.Property(pros, value);
                 trans.Commit();
-                return br.Property(pros, value);
+                return property;
             }
             trans.Commit();
         }

@@ -21,8 +21,9 @@ namespace lorlaVik.AutoCad
     {
         public static Extents3d GetExtents3d(this IEnumerable<Point3d> pol)
         {
-            var ext = new Extents3d();
-            pol.ToList().ForEach(x => ext.AddPoint(x));
+            var list = pol.ToList();
+            var ext = list.Count > 0 ? new Extents3d(list[0], list[0]) : new Extents3d();
+            list.ForEach(x => ext.AddPoint(x));
             return ext;
         }
 
@@ -925,20 +926,18 @@ namespace lorlaVik.AutoCad
 
                 if (pts.Count > ids.Count)
                 {
-                    var ms = (BlockTableRecord)tr.GetObject(HostApplicationServices.WorkingDatabase.CurrentSpaceId, OpenMode.ForWrite, false, true);
                     for (int i = ids.Count; i < pts.Count; i++)
                     {
                         var n = new Vertex2d(pts[i], 0, 0, 0, 0);
-                        ms.AppendEntity(n);
-                        tr.AddNewlyCreatedDBObject(n, true);
                         p2d.AppendVertex(n);
+                        tr.AddNewlyCreatedDBObject(n, true);
                     }
                 }
                 else
                 {
                     for (int i = pts.Count; i < ids.Count; i++)
                     {
-                        (tr.GetObject(ids[pts.Count], OpenMode.ForWrite, false, true) as Vertex2d).Erase(true);
+                        (tr.GetObject(ids[i], OpenMode.ForWrite, false, true) as Vertex2d).Erase(true);
                     }
                 }
                 return;
@@ -962,19 +961,17 @@ namespace lorlaVik.AutoCad
                 {
                     for (int i = pts.Count; i < ids.Count; i++)
                     {
-                        ((PolylineVertex3d)tr.GetObject(ids[pts.Count], OpenMode.ForWrite, false, true)).Erase(true);
+                        ((PolylineVertex3d)tr.GetObject(ids[i], OpenMode.ForWrite, false, true)).Erase(true);
                     }
                 }
                 else
                 {
                     //add verticies, then position
-                    var ms = (BlockTableRecord)tr.GetObject(HostApplicationServices.WorkingDatabase.CurrentSpaceId, OpenMode.ForWrite, false, true);
                     for (int i = ids.Count; i < pts.Count; i++)
                     {
                         var n = new PolylineVertex3d(pts[i]);
-                        ms.AppendEntity(n);
-                        tr.AddNewlyCreatedDBObject(n, true);
                         p3d.AppendVertex(n);
+                        tr.AddNewlyCreatedDBObject(n, true);
                     }
                 }
                 return;
@@ -992,7 +989,7 @@ namespace lorlaVik.AutoCad
             var c = obj as Circle;
             if (c != null)
             {
-                pts.Add(c.Center);
+                c.Center = pts[0];
                 return;
             }
             var entity = obj as Entity;

@@ -171,7 +171,7 @@ namespace lorlaVik.AutoCad
             : cv.StartPoint.Eq(thatcv.StartPoint));
         if (cm.Contains(CurveMatch.End))
             r = r && (cm.Contains(CurveMatch.Reverse) ?
-            cv.StartPoint.Eq(thatcv.EndPoint) || cv.EndPoint.Eq(thatcv.EndPoint)
+            cv.EndPoint.Eq(thatcv.StartPoint) || cv.EndPoint.Eq(thatcv.EndPoint)
             : cv.EndPoint.Eq(thatcv.EndPoint));
         if (cm.Contains(CurveMatch.Mid))
             r = r && cv.MidPoint(.5).Eq(thatcv.MidPoint(.5));
@@ -330,7 +330,7 @@ namespace lorlaVik.AutoCad
                         if (item.StartPoint.Equal(pc, tol) || item.EndPoint.Equal(pc, tol))
                         {
                             var p = pc.Far(item.StartPoint, item.EndPoint);
-                            if (cvError.MinDist(p, true).Eq(0, 1e-5))
+                            if (cvError.MinDist(p, true).Eq(0, 1e-5) && cvError.GetType() == item.GetType())
                                 pl.TryExtend(p);
                             else
                             {

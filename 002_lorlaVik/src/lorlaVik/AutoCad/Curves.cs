@@ -814,7 +814,7 @@ namespace lorlaVik.AutoCad
                     // add them for subsequent Combine iterations
                     if (ignored > 0 && cvs.Count > 0)
                     {
-                        foreach (object obj in cvs)
+                        foreach (object obj in cvs.Cast<object>().ToList())
                         {
                             // Regions were counted as ignored above. The polylines GetPolylines
                             // returns for them go straight to the output and are not joined again.
@@ -832,7 +832,7 @@ namespace lorlaVik.AutoCad
                         }
                     }//if (ignored > 0 && cvs.Count > 0)
 
-                    if (cvs.Count == 0)
+                    if (cvs.Count == 0 || startCurveIndex < 0)
                     {
                         // We processed all of the curves, so exit
                         quitLoop = true;
@@ -1078,7 +1078,7 @@ namespace lorlaVik.AutoCad
                         }
                     }//if (startCurveIndex >= 0)
 
-                    if (cvs.Count == 0)
+                    if (cvs.Count == 0 || startCurveIndex < 0)
                     {
                         // We processed all of the curves, so exit
                         quitLoop = true;
@@ -1297,7 +1297,7 @@ namespace lorlaVik.AutoCad
                      // add them for subsequent Combine iterations
                      if (ignored > 0 && cvs.Count > 0)
                      {
-                             foreach (object obj in cvs)
+                             foreach (object obj in cvs.Cast<object>().ToList())
                              {
                                  Region r = obj as Region;
                                  if (r != null)
@@ -1310,7 +1310,7 @@ namespace lorlaVik.AutoCad
                              }
                      }//if (ignored > 0 && cvs.Count > 0)
                      
-                     if (cvs.Count == 0)
+                     if (cvs.Count == 0 || startCurveIndex < 0)
                      {
                          // We processed all of the curves, so exit
                          quitLoop = true;
@@ -1342,7 +1342,7 @@ namespace lorlaVik.AutoCad
 
             // Let's start by sorting our new objects
 
-            foreach (DBObject e in datalines)
+            foreach (DBObject e in datalines.Cast<DBObject>().ToList())
             {
                 // If it's a region we call the reg function recursively...
 
@@ -1350,6 +1350,7 @@ namespace lorlaVik.AutoCad
                 if (r != null)
                 {
 
+                    datalines.Remove(r);
                     datalines.Add(r.GetPolylines());
                 }
             }
@@ -1900,6 +1901,7 @@ namespace lorlaVik.AutoCad
 
             // The boundary is cut wherever pl crosses it, which gives the boundary pieces.
             DBObjectCollection dbs = Bound_Curve.GetIntersectionCurves(pl);
+            if (dbs.Count == 0) return SplitCurves;
           
             Polyline Longer_Line = null;
             if (dbs.Count > 1)
@@ -2679,7 +2681,7 @@ namespace lorlaVik.AutoCad
                     // A clone is converted, so the input Polyline2d is left untouched. The
                     // converted result is then sampled as a Polyline.
                     poly = poly.Clone() as Polyline2d;
-                    if (input.ObjectId == ObjectId.Null)
+                    if (poly.ObjectId == ObjectId.Null)
                     {
                         oid = SS.ToDatabase(poly);
                     }

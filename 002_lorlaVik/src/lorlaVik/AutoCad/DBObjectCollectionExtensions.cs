@@ -64,7 +64,7 @@ namespace lorlaVik.AutoCad {
         /// 过滤序列值基于谓词函数，其中包含元素的索引
         /// </summary>
         public static IEnumerable<TSource> Where<TSource>(this DBObjectCollection dbs, Func<TSource, int, bool> predicate) {
-            return ((object)dbs.ToArray() as IEnumerable<TSource>).Where(predicate);
+            return dbs.ToArray().OfType<TSource>().Where(predicate);
         }
 
         /// <summary>
@@ -739,6 +739,7 @@ namespace lorlaVik.AutoCad {
             OpenMode om = OpenMode.ForRead,
             Func<T, bool> predicate = null) where T : DBObject {
             foreach (var item in ids.ToList<T>(tr, om, predicate)) {
+                if (!item.IsWriteEnabled) item.UpgradeOpen();
                 item.Erase(true);
             }
         }

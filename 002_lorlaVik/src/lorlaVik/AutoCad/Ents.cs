@@ -44,6 +44,7 @@ namespace lorlaVik.AutoCad
             // Entities without bounds are skipped; if none have bounds, the untouched new
             // Extents3d is returned and is not a real box.
             Extents3d ext1 = new Extents3d();
+            bool first = true;
             foreach (DBObject item in dbs)
             {
                 Entity curve = item as Entity;
@@ -51,7 +52,15 @@ namespace lorlaVik.AutoCad
                 {
                     if (curve.Bounds.HasValue)
                     {
-                        ext1.AddExtents(curve.Bounds.Value);
+                        if (first)
+                        {
+                            ext1 = curve.Bounds.Value;
+                            first = false;
+                        }
+                        else
+                        {
+                            ext1.AddExtents(curve.Bounds.Value);
+                        }
                     }
                 }
             }

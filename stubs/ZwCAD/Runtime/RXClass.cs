@@ -15,6 +15,8 @@ namespace ZwSoft.ZwCAD.Runtime
             if (n.StartsWith("DB")) n = n.Substring(2);
             return new RXClass(o.DxfName, "AcDb" + n);
         }
+        /// <summary>The class of a database type, read from an instance made through its parameterless constructor.</summary>
+        public static RXClass GetClass(Type type) { return Of((DBObject)Activator.CreateInstance(type, true)); }
         public string DxfName => dxfName;
         public string Name => name;
     }

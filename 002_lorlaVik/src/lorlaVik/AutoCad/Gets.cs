@@ -636,8 +636,8 @@ namespace lorlaVik.AutoCad {
     public static ZwSoft.ZwCAD.DatabaseServices.ObjectIdCollection SelectOld(this ZwSoft.ZwCAD.EditorInput.Editor ed,
       params Type[] types) {
       EDs.Princ("Select with filter: " + string.Join(",", types.Select(x => x.Name)));
-      // Each Type.Name is used as it stands in the DXF type filter, joined with commas.
-      var tvs = new[] {new ZwSoft.ZwCAD.DatabaseServices.TypedValue(0, string.Join(",", types.Select(x => x.Name)))};
+      // The DXF name of each type's runtime class is used in the type filter, joined with commas.
+      var tvs = new[] {new ZwSoft.ZwCAD.DatabaseServices.TypedValue(0, string.Join(",", types.Select(x => ZwSoft.ZwCAD.Runtime.RXClass.GetClass(x).DxfName)))};
       var sf = new ZwSoft.ZwCAD.EditorInput.SelectionFilter(tvs);
       var psr = ed.GetSelection(sf);
       var res = new ZwSoft.ZwCAD.DatabaseServices.ObjectIdCollection();

@@ -460,10 +460,12 @@ namespace lorlaVik.AutoCad
                 }
                 catch (Exception ex)
                 {
-                    // After an error the transaction still commits. Anything appended before the
-                    // failure stays, and id keeps what AppendEntity returned.
+                    // After an error the transaction is aborted. Nothing appended before the
+                    // failure stays, and Null is returned.
                     EDs.Princ("NewHatchAssociative error : "+ex);
                     EDs.ClassPrinc(this);
+                    tr.Abort();
+                    return ObjectId.Null;
                 }
                 tr.Commit();
             }

@@ -45,9 +45,9 @@ namespace lorlaVik.AutoCad
             WorldGeometry geo = draw.Geometry;
             if (geo != null)
             {
-                // This shifts by the full drag point from the origin, not from basePoint: a drag
-                // point of (100,50,0) moves everything by (100,50,0).
-                geo.PushModelTransform(Matrix3d.Displacement(dragPoint.GetAsVector()));
+                // This shifts by the offset from basePoint to the drag point, as computed in
+                // Sampler.
+                geo.PushModelTransform(XForm);
 
                 foreach (object ob in IncreaseEnts)
                 {

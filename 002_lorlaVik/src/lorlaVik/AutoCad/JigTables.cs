@@ -36,12 +36,12 @@ namespace lorlaVik.AutoCad
             // split, so Rows counts them.
             string[] lines = ((title != "" ? (title + "\n") : "") +
                 (header != "" ? (header + "\n") : "") + contents).Split('\n');
-            // Without a header the column count comes from the first line, which is the title when
-            // one is given.
-            string[] items = header != "" ? header.Split('\t') : lines[0].Split('\t');
+            // Without a header the column count comes from the first line after the title, if one
+            // is given.
+            string[] items = header != "" ? header.Split('\t') : lines[title != "" ? 1 : 0].Split('\t');
 
             int Rows = lines.Length;
-            int Cols = items.Length;
+            int Cols = items.Length + (stt ? 1 : 0);
             // -1 means no header row. Otherwise this is the header's row index: 1 when a title row
             // comes before it, 0 when it does not.
             int iTitle = -1;
@@ -445,8 +445,8 @@ namespace lorlaVik.AutoCad
             if (sort > 0 && sort < Cols)
             {
                 // Row 0 is never moved, so a header stays on top; without a header the first data
-                // row stays fixed as well. Swapping starts at column 1, so the numbering column
-                // keeps 01, 02, ... in order.
+                // row stays fixed as well. With numbering on, swapping starts at column 1, so the
+                // numbering column keeps 01, 02, ... in order.
                 for (int i = 1; i < Rows - 1; i++)
                 {
                     if (texts[i, sort] == null)
@@ -460,7 +460,7 @@ namespace lorlaVik.AutoCad
                         // never move.
                         if (string.Compare(texts[i, sort].TextString,
                             texts[j, sort].TextString) >= 0)
-                            for (int k = 1; k < Cols; k++) // tru cot 0
+                            for (int k = stt ? 1 : 0; k < Cols; k++) // tru cot STT
                             {
                                 DBText ct = texts[i, k];
                                 texts[i, k] = texts[j, k];

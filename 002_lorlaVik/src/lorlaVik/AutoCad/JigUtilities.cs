@@ -136,6 +136,7 @@ namespace lorlaVik.AutoCad
                 // to BoundEnt; the line is drawn only when this succeeds.
                 if (Ents.MoveAndExtend(IEnt, BoundEnt, basePoint.GetVectorTo(dragPoint), Intersect.ExtendThis))
                 {
+                    g.PushModelTransform(Matrix3d.Identity);
                     g.Draw(IEnt.Drawable);
 
                     g.PopModelTransform();

@@ -26,12 +26,12 @@ namespace lorlaVik.AutoCad
             // along +X.
             Polyline curve = Curves.FromVertexs(new Point2d(0, 0), new Point2d(-2, -0.5), new Point2d(-2, 0.5), new Point2d(0, 0));
             curve.Move(pt.GetAsVector());
-            curve.Rotate(Point3d.Origin, p.GetAngleTo(pt));
+            curve.Rotate(pt, p.GetAngleTo(pt));
             double d = p.DistanceTo(pt);
             // Arrow size is the smaller of 2% of VIEWSIZE and 15% of the distance, so short
             // segments get small heads. With VIEWSIZE 100 and d = 10 the factor is min(2, 1.5) =
             // 1.5, which gives a head 3 long.
-            curve.Scale(Point3d.Origin, d > 0 ? Math.Min(Sysvar.Double("VIEWSIZE") * 0.02, 0.15 * d) : Sysvar.Double("VIEWSIZE") * 0.02);
+            curve.Scale(pt, d > 0 ? Math.Min(Sysvar.Double("VIEWSIZE") * 0.02, 0.15 * d) : Sysvar.Double("VIEWSIZE") * 0.02);
             SS.ToDatabase(curve);
 
             p.DrawLine(pt);
@@ -116,7 +116,8 @@ namespace lorlaVik.AutoCad
 
                 Polyline curve3 = curve1.Clone() as Polyline;
                 curve3.TransformBy(Matrix3d.Displacement(p.GetAsVector()));
-                curve3.Rotate(p, Math.PI);
+                curve3.Scale(p, d > 0 ? Math.Min(Sysvar.Double("VIEWSIZE") * 0.02, 0.15 * d) : Sysvar.Double("VIEWSIZE") * 0.02);
+                curve3.Rotate(p, p.GetAngleTo(pt) + Math.PI);
                 SS.ToDatabase(curve3);
 
                 SS.ToDatabase(new Line(p, pt));

@@ -635,7 +635,7 @@ namespace lorlaVik.AutoCad
         public static ObjectIdCollection Skip(this ObjectIdCollection ids, ObjectId o)
         {
             ObjectIdCollection objectIdCollection = new ObjectIdCollection(ids.ToArray());
-            ids.Remove(o);
+            objectIdCollection.Remove(o);
             return objectIdCollection;
         }
 
@@ -757,6 +757,7 @@ namespace lorlaVik.AutoCad
         public static Extents3d GetExtent(this ObjectIdCollection ids)
         {
             Extents3d extents3d = new Extents3d();
+            bool hasExtents = false;
             using (Transaction transaction = HostApplicationServices.WorkingDatabase.TransactionManager.StartTransaction())
             {
                 foreach (ObjectId id in ids)
@@ -770,7 +771,13 @@ namespace lorlaVik.AutoCad
                         // Some entities report no bounds, and those are left out instead of
                         // throwing.
                         if (!(entity == null) && entity.Bounds.HasValue)
-                            extents3d.AddExtents(entity.Bounds.Value);
+                        {
+                            if (hasExtents)
+                                extents3d.AddExtents(entity.Bounds.Value);
+                            else
+                                extents3d = entity.Bounds.Value;
+                            hasExtents = true;
+                        }
                     }
                 }
                 transaction.Commit();
@@ -788,7 +795,7 @@ namespace lorlaVik.AutoCad
                 {
                     Entity entity = dbObject as Entity;
                     if (entity != null && entity.Bounds.HasValue)
-                        extents3d.AddExtents(entity.Bounds.Value);
+                        extents3d = entity.Bounds.Value;
                 }
                 transaction.Commit();
             }

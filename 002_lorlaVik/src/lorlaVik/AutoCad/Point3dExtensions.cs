@@ -143,7 +143,7 @@ namespace lorlaVik.AutoCad
                        $" {pts.ToString(" ", x => x.Princ())}");
         public static string ToXYZ(this Point3d pt, params Point3d[] pts) => $"{pt.X},{pt.Y},{pt.Z}" + (
             pts == null || pts.Length == 0 ? "" :
-               $"{pts.ToXYZ()}");
+               $" {pts.ToXYZ()}");
 
         public static string ToXY(this Point3dCollection pts) => pts.ToList().ToString(" ", x => x.Princ());
         public static string ToXY(this IEnumerable<Point3d> pts) => pts.ToString(" ", x => $"{x.X},{x.Y}");

@@ -204,7 +204,7 @@ namespace lorlaVik.AutoCad
         {
             // The coordinates end with a repeat of the first, so consecutive pairs already include
             // the closing edge. Pairs no longer than Tolerance in 2D are skipped.
-            var coords = pol.Coordinates();
+            var coords = pol.OutsideCoordinates();
             if (coords.Count > 1)
                 for (int i = 0; i < coords.Count - 1; i++)
                 {
@@ -271,7 +271,7 @@ namespace lorlaVik.AutoCad
                 Polygon ee3dthat = _e3dthat.ToPolygon();
                 try
                 {
-                    psum = psum.Union(ee3dthat) as Polygon;
+                    psum = psum.Union(ee3dthat) as Polygon ?? psum;
                 }
                 catch (TopologyException ex)
                 {
@@ -430,6 +430,7 @@ namespace lorlaVik.AutoCad
                                 }
                                 else
                                 {
+                                    failed.Add(e3d);
                                     EDs.Princ($"p1type={e.GeometryType}");
                                 }
                             }
@@ -468,7 +469,7 @@ namespace lorlaVik.AutoCad
                                 else
                                 {
                                     result.Add(_e3dthat);
-                                    EDs.Princ($"pl1={pt.GeometryType}");
+                                    EDs.Princ($"pl1={_e3dthat.GeometryType}");
                                 }
                             }
                             else

@@ -104,7 +104,7 @@ namespace lorlaVik.AutoCad
             // box.
             if (e3d.Width().Eq(0))
             {
-                e3d = new Extents3d(e3d.BottomCenter().Move(-tl, 0, 0), e3d.BottomCenter().Move(tl, 0, 0));
+                e3d = new Extents3d(e3d.MinPoint.Move(-tl, 0, 0), e3d.MaxPoint.Move(tl, 0, 0));
             }
             else if (e3d.Height().Eq(0))
             {

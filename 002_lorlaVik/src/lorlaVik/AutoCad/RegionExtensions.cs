@@ -350,7 +350,7 @@ namespace lorlaVik.AutoCad
             var re = new DBObjectCollection();
             var curvesCurrent = new DBObjectCollection();
             reg.Explode(curvesCurrent);
-            var pln = new Plane(new Point3d(0, 0, 0), reg.Normal); // set normal axis for coordinate conversion
+            var pln = new Plane(curvesCurrent.Cast<DBObject>().OfType<Curve>().Select(c => c.StartPoint).FirstOrDefault(), reg.Normal); // plane through the region, so the conversion back keeps its elevation
             using (pln)
             {
                 bool stop = false;

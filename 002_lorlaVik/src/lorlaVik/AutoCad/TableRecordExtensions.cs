@@ -126,7 +126,8 @@ namespace lorlaVik.AutoCad
                         LayerTableRecord ltr = new LayerTableRecord();
 
                         ltr.Name = layername;
-                        ltr.Color = Color.FromColorIndex(ColorMethod.ByAci, colorIndex);
+                        if (colorIndex != 0)
+                            ltr.Color = Color.FromColorIndex(ColorMethod.ByAci, colorIndex);
                         ltr.IsPlottable = isplottable;
                         // If the linetype is not found, the new record keeps its default linetype.
                         ObjectId linetypeObjectId = db.Search(line, TBType.LineType);

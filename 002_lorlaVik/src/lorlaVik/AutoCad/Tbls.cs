@@ -1330,7 +1330,7 @@ namespace lorlaVik.AutoCad
         /// <summary>
         /// Gives the exploded entities of blockName, read from the file stored in Regs, plus one
         /// AttributeReference per non-constant attribute definition. None of these are added to a
-        /// database.
+        /// database; the definition read from the file is cloned into the drawing first.
         /// </summary>
         public static DBObjectCollection InitialBlockDBS(string blockName, Point3d p, string kpath, string kname, double angle, double scale, Database indb)
         {
@@ -1376,28 +1376,9 @@ namespace lorlaVik.AutoCad
                         id = blkTbl2[blockName];
                         ids.Add(id);
 
-                        br = new BlockReference(p, id);
-                        br.ScaleFactors = new Scale3d(scale, scale, scale);
-                        br.Rotation = angle;
-                        br.Explode(result);
-                        var blockTableRecord = id.GetObject(OpenMode.ForRead) as BlockTableRecord;
-                        if (blockTableRecord != null)
-                        {
-                            //Inserindo os atributos, caso tenha?
-                            foreach (ObjectId attId in blockTableRecord)
-                            {
-                                var attDef = attId.GetObject(OpenMode.ForRead) as AttributeDefinition;
-                                if (attDef != null)
-                                {
-                                    if (!attDef.Constant)
-                                    {
-                                        AttributeReference attRef = new AttributeReference();
-                                        attRef.SetAttributeFromBlock(attDef, br.BlockTransform);
-                                        result.Add(attRef);
-                                    }
-                                }
-                            }
-                        }
+                        IdMapping iMap = new IdMapping();
+                        sourceDb.WblockCloneObjects(ids, db.BlockTableId, iMap, DuplicateRecordCloning.Ignore, false);
+                        id = iMap[id].Value;
                     }
                 }
 
@@ -1406,6 +1387,33 @@ namespace lorlaVik.AutoCad
                 if (File.Exists(tempfilepath))
                     File.Delete(tempfilepath);
             has:
+                // A definition already in the drawing and one just cloned from the file are both
+                // exploded from the drawing, so the pieces refer to its own layers and styles.
+                if (!id.IsNull)
+                {
+                    br = new BlockReference(p, id);
+                    br.ScaleFactors = new Scale3d(scale, scale, scale);
+                    br.Rotation = angle;
+                    br.Explode(result);
+                    var blockTableRecord = id.GetObject(OpenMode.ForRead) as BlockTableRecord;
+                    if (blockTableRecord != null)
+                    {
+                        //Inserindo os atributos, caso tenha?
+                        foreach (ObjectId attId in blockTableRecord)
+                        {
+                            var attDef = attId.GetObject(OpenMode.ForRead) as AttributeDefinition;
+                            if (attDef != null)
+                            {
+                                if (!attDef.Constant)
+                                {
+                                    AttributeReference attRef = new AttributeReference();
+                                    attRef.SetAttributeFromBlock(attDef, br.BlockTransform);
+                                    result.Add(attRef);
+                                }
+                            }
+                        }
+                    }
+                }
                 tr.Commit();
             }
 

@@ -228,13 +228,16 @@ namespace lorlaVik.AutoCad
         /// <returns>返回运算后的区域</returns>
         public static Region BooleanOperate(this DBObjectCollection rs, BooleanOperationType tp)
         {
-            Region retRegion = new Region();
+            Region retRegion = null;
             foreach (object r in rs)
             {
                 if (r is Region rg)
-                    retRegion.BooleanOperation(BooleanOperationType.BoolUnite, rg);
+                {
+                    if (retRegion == null) retRegion = rg;
+                    else retRegion.BooleanOperation(tp, rg);
+                }
             }
-            return retRegion;
+            return retRegion ?? new Region();
         }
 
         /// <summary>

@@ -13,6 +13,7 @@ namespace ZwSoft.ZwCAD.DatabaseServices
         public ObjectId this[int index] { get => items[index]; set => items[index] = value; }
         public bool Contains(ObjectId value) { return items.Contains(value); }
         public void Remove(ObjectId value) { items.Remove(value); }
+        public void Clear() { items.Clear(); }
         public int Count => items.Count;
         IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
     }

@@ -92,6 +92,7 @@ namespace lorlaVik.AutoCad
             }
             catch
             {
+                id = ObjectId.Null;
             }
 
             return id;
@@ -127,6 +128,7 @@ namespace lorlaVik.AutoCad
             }
             catch
             {
+                idc.Clear();
             }
 
             return idc;
@@ -343,9 +345,9 @@ namespace lorlaVik.AutoCad
         }
 
         /// <summary>
-        /// Only one level deep: each public property is compared with Equals, so reference-typed
+        /// Only one level deep: each public non-indexed property is compared with Equals, so reference-typed
         /// values match only if their own Equals says so. Both objects must have the exact same
-        /// runtime type.
+        /// runtime type. Strings are compared as text and collections item by item.
         /// </summary>
         public static bool DeepCompare(this object obj, object another)
         {
@@ -353,11 +355,13 @@ namespace lorlaVik.AutoCad
             if ((obj == null) || (another == null)) return false;
             //Compare two object's class, return false if they are difference
             if (obj.GetType() != another.GetType()) return false;
+            if (obj is string) return obj.Equals(another);
+            if (obj is System.Collections.IEnumerable items) return items.Cast<object>().SequenceEqual(((System.Collections.IEnumerable)another).Cast<object>());
 
             bool result = true;
             //Get all properties of obj
             //And compare each other
-            foreach (PropertyInfo property in obj.GetType().GetProperties())
+            foreach (PropertyInfo property in obj.GetType().GetProperties().Where(p => p.GetIndexParameters().Length == 0))
             {
                 object objValue = property.GetValue(obj);
                 object anotherValue = property.GetValue(another);
@@ -388,7 +392,7 @@ namespace lorlaVik.AutoCad
                 return obj.Equals(another);
             }
 
-            foreach (var property in obj.GetType().GetProperties())
+            foreach (var property in obj.GetType().GetProperties().Where(p => p.GetIndexParameters().Length == 0))
             {
                 var objValue = property.GetValue(obj);
                 var anotherValue = property.GetValue(another);

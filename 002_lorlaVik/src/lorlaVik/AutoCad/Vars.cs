@@ -43,7 +43,7 @@ namespace lorlaVik.AutoCad
                 PEDR = ed.GetNestedEntity(PNEO);
                 while(PEDR.Status == PromptStatus.OK || PEDR.Status == PromptStatus.Keyword)
                     {
-                    // A keyword ends the prompt at once. retkword is set only on this path.
+                    // A keyword ends the prompt at once and sets retkword.
                     if(PEDR.Status == PromptStatus.Keyword)
                         {
                         if(ids != null)
@@ -74,10 +74,13 @@ namespace lorlaVik.AutoCad
                     // the rest of the call, including outer-loop retries.
                     PNEO.Message = "\nSpecify other object";
                     PEDR = ed.GetNestedEntity(PNEO);
-                    // Any non-OK answer to the retry prompt is returned directly, and retkword is
-                    // left untouched.
+                    // Any non-OK answer to the retry prompt is returned directly. A keyword also
+                    // sets retkword.
                     if(PEDR.Status != PromptStatus.OK)
                         {
+                        if(PEDR.Status == PromptStatus.Keyword)
+                            retkword = PEDR.StringResult;
+
                         if(ids != null)
                             SS.UnHighlight(ids);
 

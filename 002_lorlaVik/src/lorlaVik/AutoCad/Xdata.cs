@@ -167,6 +167,7 @@ namespace lorlaVik.AutoCad
                     var rb = appname == null || appname == "" ? db.XData : db.GetXDataForApplication(appname);
                     var rbs = rb.AsArray();
                     p = (Point3d)rbs[nth].Value;
+                    res = true;
                 }
                 catch { }
                 tr.Commit();

@@ -136,13 +136,20 @@ public static class XmlExtensions
     {
       // List<string> values are joined, other lists show only their count, and null values are
       // skipped.
-      var lst = p.GetValue(Pt) as List<string>;
+      object pv;
+      try { pv = p.GetValue(Pt); }
+      catch (Exception ex)
+      {
+        EDs.Princ("PrincNewLines: " + ex.Message + "\n" + p.Name);
+        continue;
+      }
+      var lst = pv as List<string>;
       if (lst != null)
       {
         if (lst != null)
           ls.Add(p.Name + ": " + lst.Join(", "));
       }
-      else if (p.GetValue(Pt) is IList v)
+      else if (pv is IList v)
       {
         ls.Add(p.Name + ": " + v.Count.ToString());
       }
@@ -189,12 +196,19 @@ public static class XmlExtensions
     if (Pt == null) return ls;
     foreach (var p in Pt.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
     {
-      if (p.GetValue(Pt) is List<string> lst)
+      object pv;
+      try { pv = p.GetValue(Pt); }
+      catch (Exception ex)
+      {
+        try { EDs.Princ("PrincNewLines: " + ex.Message + "\n" + p.Name); } catch { }
+        continue;
+      }
+      if (pv is List<string> lst)
       {
         if (lst != null)
           ls.Add(p.Name + ": " + lst.Join(", "));
       }
-      else if (p.GetValue(Pt) is IList v)
+      else if (pv is IList v)
       {
         ls.Add(p.Name + ": " + v.Count.ToString());
       }
@@ -271,7 +285,7 @@ public static class XmlExtensions
       {
         // Activator needs a concrete type with a parameterless constructor, so an interface-typed
         // list property throws here.
-        var lObj = Activator.CreateInstance(p.PropertyType);
+        var lObj = p.PropertyType.IsArray ? Array.CreateInstance(p.PropertyType.GetElementType(), 0) : Activator.CreateInstance(p.PropertyType);
         p.SetValue(obj, lObj);
       }
     }
@@ -290,7 +304,7 @@ public static class XmlExtensions
       {
         if (p.GetValue(obj) == null)
         {
-          var lObj = Activator.CreateInstance(p.PropertyType);
+          var lObj = p.PropertyType.IsArray ? Array.CreateInstance(p.PropertyType.GetElementType(), 0) : Activator.CreateInstance(p.PropertyType);
           p.SetValue(obj, lObj);
         }
       }

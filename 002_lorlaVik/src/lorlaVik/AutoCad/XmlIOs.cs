@@ -324,6 +324,7 @@ namespace lorlaVik.AutoCad {
                 // Only the item count is recorded. The items themselves cannot be rebuilt from
                 // this output.
                 xee.Add(new XAttribute("Count", gs.Count));
+                return xee;
             } else {
                 XElement xe = new XElement(obj.GetType().ToString().RemoveInvalidXmlChars());
                 foreach (var p in obj.GetType().GetProperties()) {

@@ -437,12 +437,14 @@ namespace lorlaVik.IO
                     File.Delete(Path);
                     break;
                 }
-                // Yes asks for another path. No or Cancel leaves the loop and keeps the current
-                // path.
-                if (System.Windows.MessageBox.Show("The file was currently open in another app. Do you want to specify a new file name?\n - " + Path,
-                    Caption, MessageBoxButton.YesNoCancel) != MessageBoxResult.Yes)
+                // Yes asks for another path. No keeps the current path and tests it again, so a
+                // file still locked is never written. Cancel returns false without writing.
+                var answer = System.Windows.MessageBox.Show("The file was currently open in another app. Do you want to specify a new file name?\n - " + Path,
+                    Caption, MessageBoxButton.YesNoCancel);
+                if (answer == MessageBoxResult.No) continue;
+                if (answer != MessageBoxResult.Yes)
                 {
-                    break;
+                    return false;
                 }
                 Path = Files.GetSavePath(kpath, kname, "Save as", DefaultLocation, string.Join("|", filters));
                 if (Path == "") return false;
@@ -460,8 +462,8 @@ namespace lorlaVik.IO
         }
         public T Read<T>(bool readXML)
         {
-            // Only an empty Path triggers the open dialog.
-            if (Path == "") Path = GetOpenPath();
+            // Only a null or empty Path triggers the open dialog.
+            if (string.IsNullOrEmpty(Path)) Path = GetOpenPath();
             if (!Files.Exists(Path)) return default(T);
             if (readXML)
             {

@@ -209,9 +209,11 @@ namespace lorlaVik
         {
             var pcl = new List<T>(vals.Count);
 
-            foreach (var v in pcl)
+            foreach (var d in vals)
             {
-                XmlExtensions.ReadProperties(v, vals);
+                object v = Activator.CreateInstance<T>();
+                XmlExtensions.ReadProperties(v, d);
+                pcl.Add((T)v);
             }
             return pcl;
         }

@@ -247,8 +247,8 @@ namespace lorlaVik.Triangulate
                 double[] center_y = new double[npts * 2 + 1];
                 double[] center_r = new double[npts * 2 + 1];
 
-                ed1 = new int[npts * 2 + 1];
-                ed2 = new int[npts * 2 + 1];
+                ed1 = new int[(npts * 2 + 1) * 3];
+                ed2 = new int[(npts * 2 + 1) * 3];
 
                 edgenum = 0;
                 int i;

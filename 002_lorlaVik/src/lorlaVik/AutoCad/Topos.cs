@@ -361,7 +361,7 @@ namespace lorlaVik.AutoCad {
         /// </summary>
         public static List<Point3dCollection> PurgePtss(List<Point3dCollection> ptss, int smooth = 7) {
             var nPtss = new List<Point3dCollection>();
-            var NVs = "";
+            var NVs = new HashSet<string>();
             foreach (var pts in ptss) {
                 var start = pts[0].Round(smooth);
                 var end = pts[1].Round(smooth);
@@ -371,7 +371,7 @@ namespace lorlaVik.AutoCad {
                     var nvs = end.X.ToString() + "," + end.Y.ToString() + " " +
                               start.X.ToString() + "," + start.Y.ToString();
                     if (!NVs.Contains(nv) && !NVs.Contains(nvs)) {
-                        NVs += nv + "\n"; NVs += nvs + "\n";
+                        NVs.Add(nv); NVs.Add(nvs);
                         nPtss.Add(pts);
                     }
                 }

@@ -144,6 +144,7 @@ namespace Program.Tests
 
             var pl = Assert.IsType<Polyline>(Assert.Single(Entities()));
             Assert.Equal(3, pl.NumberOfVertices);
+            Assert.False(pl.Closed);
             Near(10, 10, pl.GetPoint3dAt(2));
             Assert.Equal(0, pl.Elevation);
             Assert.Equal(50, pl.Area, 6);
@@ -190,6 +191,16 @@ namespace Program.Tests
             Assert.Equal(new[] { 50.0, 90.0 }, Entities().Cast<Polyline>().Select(p => Math.Round(p.Length, 6)).OrderBy(l => l));
         }
 
+        [Fact]
+        public void FR_ShortPieceBetweenCrossingsIsDropped_ShortPolylineCrossingNothingIsKept()
+        {
+            string output = HostScript.Run(Pline(P(0, 0, 100, 0), false) + Pline(P(50, -50, 50, 50), false) + Pline(P(60, -50, 60, 50), false)
+                + Pline(P(0, 100, 20, 100), false) + "FR\nALL\n\n");
+
+            Assert.Contains("1 extra segment(s) removed", output);
+            Assert.Equal(new[] { 20.0, 40, 50, 50, 50, 50, 50 }, Entities().Cast<Polyline>().Select(p => Math.Round(p.Length, 6)).OrderBy(l => l));
+        }
+
         [Theory]
         [InlineData(0)]
         [InlineData(16)] // the outline starts inside a cap, which then runs across its first vertex
@@ -204,6 +215,14 @@ namespace Program.Tests
             Assert.Equal(1, ctl.ColorIndex);
             Assert.Equal(100, ctl.Length, 3);
             Assert.All(Enumerable.Range(0, ctl.NumberOfVertices), i => Assert.Equal(5, ctl.GetPoint3dAt(i).Y, 3));
+        }
+
+        [Fact]
+        public void CTL_OpenPolylineAfterTheOutline_IsSkippedAndTheCentrelineIsKept()
+        {
+            HostScript.Run(Pline(RoadOutline(), true) + Pline(P(0, 50, 10, 50), false) + "CTL\nALL\n\n");
+
+            Assert.Equal(100, Assert.Single(Entities().Cast<Polyline>(), p => p.ColorIndex == 1).Length, 3);
         }
 
         [Fact]

@@ -375,7 +375,7 @@ namespace lorlaVik.AutoCad
             ResultBuffer rb = new ResultBuffer();
             rb.Add(new TypedValue((int)DxfCode.ExtendedDataRegAppName, appname));
             rb.Add(new TypedValue((int)DxfCode.ExtendedDataAsciiString, this.Layer));
-            rb.Add(new TypedValue((int)DxfCode.ExtendedDataInteger16, this.ColorIndex));
+            rb.Add(new TypedValue((int)DxfCode.ExtendedDataInteger16, (short)this.ColorIndex));
             rb.Add(new TypedValue((int)DxfCode.ExtendedDataAsciiString, this.PatternName));
             rb.Add(new TypedValue((int)DxfCode.ExtendedDataReal, this.PatternScale));
             rb.Add(new TypedValue((int)DxfCode.ExtendedDataReal, this.PatternAngle));

@@ -26,9 +26,11 @@ namespace lorlaVik.AutoCad
         public static Extents3d RealBounds(this BlockReference br)
         {
             Extents3d bound_real = new Extents3d();
+            bool first = true;
             foreach (var x in br.Explode().Where<Entity>(x => x.Bounds.HasValue && x.GetType() != typeof(MText)))
             {
-                bound_real.AddExtents(((Extents3d)x.Bounds));
+                if (first) bound_real = (Extents3d)x.Bounds; else bound_real.AddExtents(((Extents3d)x.Bounds));
+                first = false;
             }
             return bound_real;
         }
@@ -40,9 +42,11 @@ namespace lorlaVik.AutoCad
         public static Extents3d RealBounds(this BlockReference br, params Type[] tps)
         {
             Extents3d bound_real = new Extents3d();
+            bool first = true;
             foreach (var x in br.Explode().Where<Entity>(x => x.Bounds.HasValue && !tps.Contains(x.GetType())))
             {
-                bound_real.AddExtents(((Extents3d)x.Bounds));
+                if (first) bound_real = (Extents3d)x.Bounds; else bound_real.AddExtents(((Extents3d)x.Bounds));
+                first = false;
             }
             return bound_real;
         }

@@ -531,13 +531,14 @@ namespace lorlaVik.AutoCad {
             // read in the database of the first one.
             if (ids.Count == 0 || ids[0].Database == null) return new Extents3d();
             Extents3d ext = new Extents3d();
+            bool first = true;
 
             using (Transaction trans = ids[0].Database.TransactionManager.StartTransaction()) {
                 foreach (var item in ids) {
                     var r = trans.GetObject(item, OpenMode.ForRead) as Entity;
                     if (r == null) continue;
                     // Invisible entities and entities without bounds do not widen the extents.
-                    if (r.Bounds != null && r.Visible) ext.AddExtents(r.Bounds.Value);
+                    if (r.Bounds != null && r.Visible) { if (first) ext = r.Bounds.Value; else ext.AddExtents(r.Bounds.Value); first = false; }
                 }
                 trans.Commit();
             }
@@ -546,12 +547,15 @@ namespace lorlaVik.AutoCad {
 
         public static Extents3d GetExtents(this IEnumerable<Entity> dbs) {
             Extents3d ext = new Extents3d();
+            bool first = true;
             foreach (var item in dbs) {
                 // Any exception while reading an item's bounds skips only that item.
                 try {
                     if (item != null) {
-                        if (item.Bounds != null)
-                            ext.AddExtents(item.Bounds.Value);
+                        if (item.Bounds != null) {
+                            if (first) ext = item.Bounds.Value; else ext.AddExtents(item.Bounds.Value);
+                            first = false;
+                        }
                     }
                 } catch {
                 }
@@ -561,6 +565,7 @@ namespace lorlaVik.AutoCad {
 
         public static Extents3d GetExtents(this DBObjectCollection dbs, params Type[] excepts) {
             Extents3d ext = new Extents3d();
+            bool first = true;
             foreach (var item in dbs) {
                 try {
                     var r = item as Entity;
@@ -568,8 +573,10 @@ namespace lorlaVik.AutoCad {
                         if (r.Bounds != null) {
                             // Exclusion matches the exact runtime type, so subclasses of an
                             // excluded type still count.
-                            if (excepts == null || excepts.Length == 0 || !excepts.Contains(r.GetType()))
-                                ext.AddExtents(r.Bounds.Value);
+                            if (excepts == null || excepts.Length == 0 || !excepts.Contains(r.GetType())) {
+                                if (first) ext = r.Bounds.Value; else ext.AddExtents(r.Bounds.Value);
+                                first = false;
+                            }
                         }
                     }
                 } catch {

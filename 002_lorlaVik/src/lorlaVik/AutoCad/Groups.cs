@@ -42,13 +42,17 @@ public static class Groups
         if (grp.Bounds.HasValue)
             return grp.Bounds.Value;
         var result = new Extents3d();
+        bool first = true;
         // id.GetObject needs an open top transaction supplied by the caller. Members without
         // bounds are skipped.
         foreach (var id in grp.GetAllEntityIds())
         {
             var entity = (Entity)id.GetObject(OpenMode.ForRead);
             if (entity.Bounds.HasValue)
-                result.AddExtents(entity.GeometricExtents);
+            {
+                if (first) result = entity.GeometricExtents; else result.AddExtents(entity.GeometricExtents);
+                first = false;
+            }
         }
 
         return result;

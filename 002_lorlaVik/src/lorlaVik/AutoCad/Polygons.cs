@@ -115,11 +115,11 @@ namespace lorlaVik.AutoCad
             var result = new List<KeyValuePair<Extents3d, Matrix3d>>();
             foreach (var ln in lines)
             {
-                var extend = new Extents3d();
                 // Rotating about the edge start by minus its angle lays the edge along X. The
                 // axis-aligned extents in that frame are then a rectangle aligned with the edge,
                 // and the inverse matrix maps its corners back.
                 var mat = Matrix3d.Rotation(-ln.StartPoint.GetAngleTo(ln.EndPoint), Vector3d.ZAxis, ln.StartPoint);
+                var extend = new Extents3d(n[0].TransformBy(mat), n[0].TransformBy(mat));
                 foreach (var pt1 in n)
                 {
                     extend.AddPoint(pt1.TransformBy(mat));
@@ -144,8 +144,8 @@ namespace lorlaVik.AutoCad
             var result = new List<KeyValuePair<Extents3d, Matrix3d>>();
             foreach (var ln in lines)
             {
-                var extend = new Extents3d();
                 var mat = Matrix3d.Rotation(- ln.StartPoint.GetAngleTo(ln.EndPoint), Vector3d.ZAxis, ln.StartPoint);
+                var extend = new Extents3d(n[0].TransformBy(mat), n[0].TransformBy(mat));
                 foreach (var pt1 in n)
                 {
                     extend.AddPoint(pt1.TransformBy(mat));

@@ -120,8 +120,7 @@ namespace lorlaVik.AutoCad
 
         public static List<ObjectId> SelectCrossingPolygon(this Editor ed, Point3d p1, Point3d p2,params object[] pairs)
         {
-            Extents3d extents3d = new Extents3d();
-            extents3d.AddPoint(p1);
+            Extents3d extents3d = new Extents3d(p1, p1);
             extents3d.AddPoint(p2);
             // A box with no width or height within 1e-05 returns an empty list instead of being
             // queried.

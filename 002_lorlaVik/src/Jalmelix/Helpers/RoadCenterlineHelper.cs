@@ -191,6 +191,8 @@ namespace Jalmelix.Helpers
                     // Tạo tim đường trung gian
                     Polyline res = new Polyline();
                     res.SetDatabaseDefaults();
+                    res.Normal = source.Normal;
+                    res.Elevation = source.Elevation;
 
                     // CHIẾN THUẬT ĐỒNG BỘ: Tìm 'Leader' là polyline có nhiều đỉnh hơn
                     // (Vì đa giác tròn phải tạo ra nhiều đỉnh hơn đa giác vuông)

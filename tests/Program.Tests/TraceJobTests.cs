@@ -135,6 +135,26 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void TJ_EditorEngine_TwoSeparateSquares_GiveOneOutlineEach()
+        {
+            Options(0.5);
+            Polyline Square(double x)
+            {
+                var pl = new Polyline();
+                foreach (var p in new[] { new Point2d(x, 0), new Point2d(x + 10, 0), new Point2d(x + 10, 10), new Point2d(x, 10) })
+                    pl.AddVertexAt(pl.NumberOfVertices, p, 0, 0, 0);
+                pl.Closed = true;
+                return pl;
+            }
+            Database db = Drawing(Square(0), Square(20));
+            var ids = new ObjectIdCollection(Entities(db).Select(e => e.ObjectId).ToArray());
+            DBObjectCollection outside = null;
+            InDocument(db, ed => outside = ids.Clone().TraceOutsideBoundary(5));
+
+            Assert.Equal(new[] { 100.0, 100.0 }, Areas(outside.Cast<Curve>().Select(c => c.Area)));
+        }
+
+        [Fact]
         public void TBP_PicksInTwoAreas_AddsEachBoundaryAndItsIsland()
         {
             TbTraceOptions opt = Options(0.5, hatch: true);

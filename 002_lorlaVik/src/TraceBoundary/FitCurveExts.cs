@@ -172,7 +172,7 @@ namespace TraceBoundary
                     lns.Add(new Line(pts[i], pts[i + 1]));
                     lns.Last().ColorIndex = 30;
                     crv.Add(lns.Last());
-                    lns.Add(new Line(pts[i + 2], pts[i + 1]));
+                    lns.Add(new Line(pts[i + 1], pts[i + 2]));
                     lns.Last().ColorIndex = 30;
                     crv.Add(lns.Last());
                     i++;

@@ -229,9 +229,9 @@ namespace Jalmelix.Helpers
                             if (obj is Polyline pl)
                             {
                                 List<NetTopologySuite.Geometries.Coordinate> coords = new List<NetTopologySuite.Geometries.Coordinate>();
-                                for (int i = 0; i < pl.NumberOfVertices; i++)
+                                // Arc segments are followed in ten equal steps.
+                                foreach (Point3d pt in pl.DividePts(-1, 10))
                                 {
-                                    Point2d pt = pl.GetPoint2dAt(i);
                                     coords.Add(new NetTopologySuite.Geometries.Coordinate(pt.X, pt.Y));
                                 }
                                 // Đóng vòng nếu Polyline chưa đóng (NTS yêu cầu vòng khép kín)
@@ -241,8 +241,8 @@ namespace Jalmelix.Helpers
                                 }
 
                                 // A ring needs at least four coordinates, including the closing
-                                // repeat. A polyline with fewer than three vertices throws here,
-                                // and the whole cluster is skipped by the catch.
+                                // repeat. A polyline of fewer than three vertices and no arc
+                                // throws here, and the whole cluster is skipped by the catch.
                                 NetTopologySuite.Geometries.Polygon poly = new NetTopologySuite.Geometries.Polygon(new NetTopologySuite.Geometries.LinearRing(coords.ToArray()));
                                 
                                 polygons.Add(poly);

@@ -78,6 +78,16 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void LTA_LongLastSegmentAfterANearlyStraightTurn_IsDrawnOnce()
+        {
+            HostScript.Run(Pline(P(0, 0, 50, 0, 60, 1, 160, 3), false) + "LTA\n0.8\nALL\n\nNo\n");
+
+            var all = Entities().Cast<Polyline>().ToList();
+            Assert.Equal(2, all.Count);
+            Assert.Equal(50 + Math.Sqrt(101) + Math.Sqrt(10004), all[1].Length, 6);
+        }
+
+        [Fact]
         public void FitC_ArcAndLineSamples_DrawsOneArcAndLinesEndToEnd()
         {
             lorlaVik.Regs.Set("MIVELIA\\LTARC\\", "DoLechMax", 0.8);
@@ -159,6 +169,16 @@ namespace Program.Tests
             Assert.True(pl.Closed);
             Assert.Equal(175, pl.Area, 6);
             Assert.Equal(60, pl.Length, 6);
+        }
+
+        [Fact]
+        public void GV_SquareMeetingAnotherOnlyAcrossItsArcSide_BecomesOneOutlineAlongTheArc()
+        {
+            HostScript.Run("PLINE\n0,0\n10,0\nB\n1\n10,10\n0,10\nC\n" + Pline(P(12, 2, 20, 2, 20, 8, 12, 8), true) + "GV\nALL\n\n");
+
+            var pl = Assert.IsType<Polyline>(Assert.Single(Entities()));
+            var onArc = new Point3d(10 + 5 * Math.Cos(Math.PI / 3), 5 + 5 * Math.Sin(Math.PI / 3), 0);
+            Assert.True(pl.GetClosestPointTo(onArc, false).DistanceTo(onArc) < 0.1);
         }
 
         [Fact]

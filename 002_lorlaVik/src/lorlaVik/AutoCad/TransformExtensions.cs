@@ -19,13 +19,14 @@ namespace lorlaVik.AutoCad
                 p = p.TransformBy(m3d);
             return p;
         }
-        public static void Transforms(this Extents3d pt, params Matrix3d[] m3ds)
+        public static void Transforms(ref this Extents3d pt, params Matrix3d[] m3ds)
         {
             var p = pt;
             foreach (var m3d in m3ds)
                 p.TransformBy(m3d);
+            pt = p;
         }
-        public static void Transforms(this Extents3d pt, IEnumerable<Matrix3d> m3ds)
+        public static void Transforms(ref this Extents3d pt, IEnumerable<Matrix3d> m3ds)
         {
             foreach (var m3d in m3ds)
                 pt.TransformBy(m3d);

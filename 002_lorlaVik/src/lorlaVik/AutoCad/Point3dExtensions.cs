@@ -344,7 +344,7 @@ namespace lorlaVik.AutoCad
             {
                 pt = new Point3d(Maths.ToDouble(sps[0]), Maths.ToDouble(sps[1]), sps.Length > 2 ? Maths.ToDouble(sps[2]) : 0);
             }
-            else pt.ReadXML(str0);
+            else pt = (Point3d)pt.ReadXML(str0);
             return pt;
         }
 

@@ -41,6 +41,13 @@ namespace lorlaVik.AutoCad {
                         return new Point3d(a[0].CDouble(0), a[1].CDouble(0), a.Length > 2 ? a[2].CDouble(0) : 0);
                     }
                 }
+                // A point in XML form is read from its X, Y and Z attributes and returned too.
+                if (obj is Point3d) {
+                    try {
+                        return XElement.Parse(str).ToPoint3d();
+                    } catch (Exception ex) {
+                    }
+                }
                 if (isd) {
                     try {
                         XElement x = XElement.Parse(str);
@@ -84,7 +91,7 @@ namespace lorlaVik.AutoCad {
                 var t = obj.GetType().GetGenericArguments().First();
                 foreach (var subx in x.Elements()) {
                     var a = Activator.CreateInstance(t);
-                    a.ReadXML(subx);
+                    if (a is Point3d) a = subx.ToPoint3d(); else a.ReadXML(subx);
                     obj.GetType().GetMethod("Add").Invoke(obj, new object[] { a });
                 }//for
                 return;

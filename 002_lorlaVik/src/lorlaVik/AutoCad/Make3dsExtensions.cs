@@ -43,9 +43,9 @@ namespace lorlaVik.AutoCad
 
         }
         /// <summary>
-        /// Extrudes straight along Z by z.
+        /// Extrudes straight along Z by z, 1 when not given.
         /// </summary>
-        public static Solid3d Extrude(this Curve cv, double z=0)
+        public static Solid3d Extrude(this Curve cv, double z=1)
         {
             return Extrude(cv, 0, 0,z);
         }

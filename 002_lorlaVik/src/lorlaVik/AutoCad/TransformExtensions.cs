@@ -21,10 +21,8 @@ namespace lorlaVik.AutoCad
         }
         public static void Transforms(ref this Extents3d pt, params Matrix3d[] m3ds)
         {
-            var p = pt;
             foreach (var m3d in m3ds)
-                p.TransformBy(m3d);
-            pt = p;
+                pt.TransformBy(m3d);
         }
         public static void Transforms(ref this Extents3d pt, IEnumerable<Matrix3d> m3ds)
         {
